@@ -424,6 +424,7 @@ namespace saezuri
                     //保存先のEncodingをShift JISにセット
                     //ファイル名はEncodingクラスのインスタンスを作って変換
                     zippackage.AlternateEncoding = saezuri.NLP.CNLP.CODE_SJIS;
+                    zippackage.AlternateEncodingUsage = ZipOption.AsNecessary;
                     zippackage.CompressionLevel = Ionic.Zlib.CompressionLevel.BestSpeed;
                     zippackage.UseZip64WhenSaving = Zip64Option.AsNecessary;
                     // Skip moves past files that cannot be read instead of failing the whole
@@ -457,6 +458,7 @@ namespace saezuri
                     //保存先のEncodingをShift JISにセット
                     //ファイル名はEncodingクラスのインスタンスを作って変換
                     zippackage.AlternateEncoding = saezuri.NLP.CNLP.CODE_SJIS;
+                    zippackage.AlternateEncodingUsage = ZipOption.AsNecessary;
                     zippackage.CompressionLevel = Ionic.Zlib.CompressionLevel.BestSpeed;
                     zippackage.UseZip64WhenSaving = Zip64Option.AsNecessary;
                     zippackage.ZipErrorAction = ZipErrorAction.Skip;
@@ -483,7 +485,7 @@ namespace saezuri
         {
             try
             {
-                using (ZipFile zip = ZipFile.Read(_zipfile))
+                using (ZipFile zip = ZipFile.Read(_zipfile, new ReadOptions { Encoding = saezuri.NLP.CNLP.CODE_SJIS }))
                 {
                     //ファイル名をsjisで記録されている場合
                     zip.AlternateEncoding = saezuri.NLP.CNLP.CODE_SJIS;

@@ -137,6 +137,7 @@ namespace saezuri.NLP
         private List<CCheck> ExceptedCheckList { get { return exceptedCheckList; } set { exceptedCheckList = value; } }
         
         private CEvaluationGeneral attribute;
+        [XmlIgnore]
         public CEvaluationGeneral Attribute
         {
             get { return attribute; }
@@ -164,7 +165,7 @@ namespace saezuri.NLP
             {
                 StringBuilder sb = new StringBuilder();
                 foreach (CParagraph paragraph in ParagraphList)
-                    sb.AppendLine(paragraph.TextRaw);
+                    sb.Append(paragraph.TextRaw).Append("\r\n");
                 return sb.ToString();
             }
         }
@@ -178,7 +179,7 @@ namespace saezuri.NLP
             {
                 StringBuilder sb = new StringBuilder();
                 foreach (CParagraph paragraph in ParagraphList)
-                    sb.AppendLine(paragraph.Text);
+                    sb.Append(paragraph.Text).Append("\r\n");
                 return sb.ToString();
             }
         }
@@ -500,6 +501,8 @@ namespace saezuri.NLP
             CDocument c = (CDocument)xs.Deserialize(reader);
             reader.Close();
             tr.Close();
+            foreach (CSentence sentence in c.GetALLSentenceList())
+                if (!string.IsNullOrEmpty(sentence.ResultText)) sentence.ConvertTo(sentence.ResultText);
             return c;
         }
         /// <summary>
@@ -562,7 +565,7 @@ namespace saezuri.NLP
         {
             CCheck c;
             List<CCheck> used = new List<CCheck>();
-            foreach (CCheck _e in _ExceptedCheckList)
+            foreach (CCheck _e in _ExceptedCheckList.ToArray())
             {
                 //除外要素はここで検索して再実行して確認する
                 //文書レベル
@@ -572,7 +575,7 @@ namespace saezuri.NLP
                     if (c.IsEqual(_e))
                     {
                         c.Enabled = false;
-                        used.Add(c);
+                        used.Add(_e);
                     }
                 }
                 //段落，文レベル
@@ -584,7 +587,7 @@ namespace saezuri.NLP
                         if (c.IsEqual(_e))
                         {
                             c.Enabled = false;
-                            used.Add(c);
+                            used.Add(_e);
                         }
                     }
                     foreach (CSentence sentence in paragraph.SentenceList)
@@ -595,7 +598,7 @@ namespace saezuri.NLP
                             if (c.IsEqual(_e))
                             {
                                 c.Enabled = false;
-                                used.Add(c);
+                                used.Add(_e);
                             }
                         }
                     }

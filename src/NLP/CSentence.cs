@@ -19,7 +19,7 @@ namespace saezuri.NLP
         public string Text
         {
             get => Text1;
-            private set => Text1 = value;
+            set => Text1 = value;
         }
         public string TextRaw
         {
@@ -71,6 +71,7 @@ namespace saezuri.NLP
         /// 各形態素での格納場所が異なるので注意
         /// </summary>
         private List<CSegment> SegmentList1;
+        [System.Xml.Serialization.XmlIgnore]
         public List<CSegment> SegmentList
         {
             get => SegmentList1;
@@ -80,6 +81,7 @@ namespace saezuri.NLP
         public CSegment SegmentLast => SegmentList.Count == 0 ? null : SegmentList[SegmentList.Count - 1];
 
         private List<CMorpheme> MorphemeList1;
+        [System.Xml.Serialization.XmlIgnore]
         public List<CMorpheme> MorphemeList
         {
             get => MorphemeList1;
@@ -89,12 +91,14 @@ namespace saezuri.NLP
         public CMorpheme MorphemeLast => MorphemeList.Count == 0 ? null : MorphemeList[MorphemeList.Count - 1];
 
         private CClause Clause1;
+        [System.Xml.Serialization.XmlIgnore]
         public CClause Clause
         {
             get => Clause1;
             private set => Clause1 = value;
         }
 
+        [System.Xml.Serialization.XmlIgnore]
         public List<CWord> WordList
         {
             get
@@ -108,6 +112,7 @@ namespace saezuri.NLP
             }
         }
 
+        [System.Xml.Serialization.XmlIgnore]
         public CTree Tree
         {
             get
@@ -136,7 +141,7 @@ namespace saezuri.NLP
         /// null存在回避用
         /// </summary>
         public static CSentence NONE { get => NONE1; private set => NONE1 = value; }
-        private CSentence() { }
+        private CSentence() : this(null) { }
         static CSentence()
         {
             NONE = new CSentence();
@@ -168,7 +173,7 @@ namespace saezuri.NLP
             {
                 ParallelDependCheck();      //並列係り受けのチェック
                 AnalyzeWord_Clause();       //Word解析と節解析
-                BuildTree();
+                tree = BuildTree();
             }
             return true;
         }

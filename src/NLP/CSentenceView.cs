@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Text;
 using System.Windows.Forms;
 using saezuri.NLP;
-using saezuri.Common;
 using System.Xml.Serialization;
 
 namespace saezuri.NLP

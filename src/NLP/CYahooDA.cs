@@ -10,7 +10,7 @@ namespace saezuri.NLP
     public class CYahooDA : NLPBASE
     {
         private static string serviceURL;
-        public static string SearviceURL { get { return serviceURL; } set { serviceURL = value; } }
+        public static string SearviceURL { get { return serviceURL; } set { serviceURL = value; Enabled = AvailableCheck(); } }
         private static bool enabled;
         public static bool Enabled { get { return enabled; } private set { enabled = value; } }
 
@@ -49,8 +49,6 @@ namespace saezuri.NLP
         static CYahooDA()
         {
             SearviceURL = "http://jlp.yahooapis.jp/DAService/V1/parse";
-            // Runs once per process, so a connection that comes up later is not noticed.
-            Enabled = AvailableCheck();
         }
         public CYahooDA(string _ApplicationID)
         {

@@ -91,7 +91,8 @@ namespace saezuri.NLP {
 
 
     public class CYahooMA : NLPBASE {
-        public static string SearviceURL { get; set; }   //Yahoo API のURL
+        private static string searviceURL;
+        public static string SearviceURL { get { return searviceURL; } set { searviceURL = value; Enabled = AvailableCheck(); } }   //Yahoo API のURL
         public static bool Enabled { get; private set; }                    //実行可能かどうか
         public string ApplicationID { get; set; }
         public string Version { get { return "V1"; } }
@@ -124,7 +125,6 @@ namespace saezuri.NLP {
         /// </summary>
         static CYahooMA() {
             SearviceURL = "http://jlp.yahooapis.jp/MAService/V1/parse";
-            Enabled = AvailableCheck();
         }
 
         public CYahooMA(string _ApplicationID) {

@@ -50,6 +50,7 @@ namespace saezuri.plugin
             {
                 get { return Start + Length; }
             }
+            private RangePosition() { }
             public RangePosition(int _start,int _len)
             {
                 Start = _start;
@@ -100,6 +101,7 @@ namespace saezuri.plugin
             set { m_Details = value; }
             get { return m_Details; }
         }
+        [System.Xml.Serialization.XmlIgnore]
         public List<Image> DetailsPic
         {
             set { m_DetailsPic = value; }

@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using saezuri.common;
 using saezuri.NLP;
-using saezuri.Forms.Mine;
 using System.IO;
 
 namespace saezuri.plugin
@@ -118,7 +116,7 @@ namespace saezuri.plugin
     /// Defaults are Role OTHER and Enabled true; EnabledCheck, EnabledMistake and HasSetupDialog
     /// start false.
     /// </summary>
-    public abstract class IPluginBase
+    public abstract class IPluginBase : IPlugin
     {
         public IPluginBase()
         {
@@ -131,9 +129,8 @@ namespace saezuri.plugin
         {
             get
             {
-                // GetCallingAssembly names the assembly of the code that reads this property, so
-                // the result depends on the caller.
-                return System.Reflection.Assembly.GetCallingAssembly().GetName().Name;
+                // The assembly of the plugin class itself, whoever reads this property.
+                return GetType().Assembly.GetName().Name;
             }
         }
 
@@ -149,8 +146,7 @@ namespace saezuri.plugin
         {
             get
             {
-                // This uses the same caller-dependent lookup as AssemblyName.
-                return System.Reflection.Assembly.GetCallingAssembly().GetName().Version.ToString();
+                return GetType().Assembly.GetName().Version.ToString();
             }
         }
 
@@ -189,21 +185,21 @@ namespace saezuri.plugin
 
         public bool EnabledCheck { get; set; }
 
-        public List<CCheck> Check(CSentence SentencesData)
+        public virtual List<CCheck> Check(CSentence SentencesData)
         {
             List<CCheck> checkList = new List<CCheck>();
 
             return checkList;
         }
 
-        public List<CCheck> Check(CParagraph ParagraphData)
+        public virtual List<CCheck> Check(CParagraph ParagraphData)
         {
             List<CCheck> checkList = new List<CCheck>();
 
             return checkList;
         }
 
-        public List<CCheck> Check(CDocument DocumentData)
+        public virtual List<CCheck> Check(CDocument DocumentData)
         {
             List<CCheck> checkList = new List<CCheck>();
 
@@ -212,13 +208,13 @@ namespace saezuri.plugin
 
         public bool EnabledMistake { get; set; }
 
-        public List<CExercise> Exercise(CSentence SentencesData, int type)
+        public virtual List<CExercise> Exercise(CSentence SentencesData, int type)
         {
             List<CExercise> ret = new List<CExercise>();
             return ret;
         }
 
-        public List<CExercise> Exercise(List<CSentence> SentencesData, int type)
+        public virtual List<CExercise> Exercise(List<CSentence> SentencesData, int type)
         {
             List<CExercise> ret = new List<CExercise>();
             return ret;
@@ -237,7 +233,7 @@ namespace saezuri.plugin
 
         public bool HasSetupDialog { get; set; }                        //プラグインが設定ダイアログを持っているかどうか
 
-        public void ShowSetupDialog()
+        public virtual void ShowSetupDialog()
         {
             return;
         }
