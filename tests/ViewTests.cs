@@ -1,0 +1,77 @@
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using saezuri.NLP;
+using Xunit;
+
+namespace saezuri.Tests
+{
+    /// <summary>
+    /// The views need an X display: the test command runs under xvfb-run.
+    /// </summary>
+    public class ViewTests
+    {
+        const string Short = "本を読んだ。";
+        const string Long = "私は図書館で借りた本を読んだ。";
+
+        static void AssertDrawnOnPanel(int nodes, System.Action<Panel> draw)
+        {
+            Panel panel = new Panel();
+            draw(panel);
+            Assert.Equal(nodes + 1, panel.Controls.Count);
+            Assert.Single(panel.Controls.Find("pnlSizeManagement", false));
+        }
+
+        [Fact]
+        public void SentenceViewDrawsEverySegment()
+        {
+            CSentence small = TestEnv.Cabocha(Short), large = TestEnv.Cabocha(Long);
+            Bitmap a = CSentenceView.DrawImage(small, Color.White), b = CSentenceView.DrawImage(large, Color.White);
+            Assert.True(b.Width > a.Width);
+            AssertDrawnOnPanel(5, panel => new CSentenceView(panel, large).Draw());
+        }
+
+        [Fact]
+        public void ClauseViewDrawsEverySegment()
+        {
+            CSentence small = TestEnv.Cabocha(Short), large = TestEnv.Cabocha(Long);
+            Bitmap a = CClauseView.DrawImage(small, Color.White), b = CClauseView.DrawImage(large, Color.White);
+            Assert.True(b.Width > a.Width);
+            AssertDrawnOnPanel(5, panel => new CClauseView(panel, large).Draw());
+        }
+
+        [Fact]
+        public void TreeViewDrawsEveryNode()
+        {
+            CSentence small = TestEnv.Cabocha(Short), large = TestEnv.Cabocha(Long);
+            Bitmap a = CTreeView.DrawImage(small.Tree, Color.White), b = CTreeView.DrawImage(large.Tree, Color.White);
+            Assert.True(b.Width > a.Width);
+            AssertDrawnOnPanel(5, panel => new CTreeView(panel, large.Tree).Draw());
+        }
+
+        static void Raise(Control control, string name, int x)
+        {
+            typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, 2, 0) });
+        }
+
+        [Fact]
+        public void DroppingASegmentOntoAnotherParsesTheSentenceAgain()
+        {
+            Panel panel = new Panel();
+            CSentenceView view = new CSentenceView(panel, TestEnv.Cabocha(Long));
+            view.Draw();
+            Label[] labels = panel.Controls.OfType<Label>().Where(l => l.Name != "pnlSizeManagement").ToArray();
+
+            // Drag the third segment's node onto the second one.
+            Raise(labels[2], "OnMouseDown", 2);
+            Raise(labels[2], "OnMouseMove", labels[1].Left - labels[2].Left + 2);
+            Raise(labels[2], "OnMouseUp", 2);
+
+            Assert.Equal(4, view.Sentence.SegmentList.Count);
+            Assert.Equal("図書館で借りた", view.Sentence.SegmentList[1].Text);
+            Assert.Equal(5, panel.Controls.Count);
+        }
+    }
+}
