@@ -15,39 +15,36 @@ namespace saezuri.Tests
         const string Short = "本を読んだ。";
         const string Long = "私は図書館で借りた本を読んだ。";
 
-        static void AssertDrawnOnPanel(int nodes, System.Action<Panel> draw)
+        /// <summary>
+        /// The image of a longer sentence is wider, and Draw puts one label a node and the size
+        /// marker on the panel.
+        /// </summary>
+        static void AssertDraws(System.Func<CSentence, Bitmap> image, System.Action<Panel, CSentence> draw)
         {
+            CSentence small = TestEnv.Cabocha(Short), large = TestEnv.Cabocha(Long);
+            Assert.True(image(large).Width > image(small).Width);
             Panel panel = new Panel();
-            draw(panel);
-            Assert.Equal(nodes + 1, panel.Controls.Count);
+            draw(panel, large);
+            Assert.Equal(large.SegmentList.Count + 1, panel.Controls.Count);
             Assert.Single(panel.Controls.Find("pnlSizeManagement", false));
         }
 
         [Fact]
         public void SentenceViewDrawsEverySegment()
         {
-            CSentence small = TestEnv.Cabocha(Short), large = TestEnv.Cabocha(Long);
-            Bitmap a = CSentenceView.DrawImage(small, Color.White), b = CSentenceView.DrawImage(large, Color.White);
-            Assert.True(b.Width > a.Width);
-            AssertDrawnOnPanel(5, panel => new CSentenceView(panel, large).Draw());
+            AssertDraws(s => CSentenceView.DrawImage(s, Color.White), (panel, s) => new CSentenceView(panel, s).Draw());
         }
 
         [Fact]
         public void ClauseViewDrawsEverySegment()
         {
-            CSentence small = TestEnv.Cabocha(Short), large = TestEnv.Cabocha(Long);
-            Bitmap a = CClauseView.DrawImage(small, Color.White), b = CClauseView.DrawImage(large, Color.White);
-            Assert.True(b.Width > a.Width);
-            AssertDrawnOnPanel(5, panel => new CClauseView(panel, large).Draw());
+            AssertDraws(s => CClauseView.DrawImage(s, Color.White), (panel, s) => new CClauseView(panel, s).Draw());
         }
 
         [Fact]
         public void TreeViewDrawsEveryNode()
         {
-            CSentence small = TestEnv.Cabocha(Short), large = TestEnv.Cabocha(Long);
-            Bitmap a = CTreeView.DrawImage(small.Tree, Color.White), b = CTreeView.DrawImage(large.Tree, Color.White);
-            Assert.True(b.Width > a.Width);
-            AssertDrawnOnPanel(5, panel => new CTreeView(panel, large.Tree).Draw());
+            AssertDraws(s => CTreeView.DrawImage(s.Tree, Color.White), (panel, s) => new CTreeView(panel, s.Tree).Draw());
         }
 
         static void Raise(Control control, string name, int x)
