@@ -9,7 +9,7 @@ namespace saezuri.Example
     /// <summary>
     /// Example &lt;text file&gt; [mecab|cabocha|juman|knp|yahoo-ma|yahoo-da] [service address] [application id]
     /// Analyzes a text file, prints the analysis, the statistics and the plugins' findings, and shows
-    /// the first sentence in the three views. Run it with the engines' folder (stubs/) as the working
+    /// the first sentence in the three views when it has segments. Run it with the engines' folder (stubs/) as the working
     /// directory.
     /// </summary>
     public static class Program
@@ -59,7 +59,7 @@ namespace saezuri.Example
                         Console.WriteLine("{0}: {1} 「{2}」 {3}", plugin.Name, sentence.Text, check.TargetText, check.Text);
             }
 
-            Show(doc.GetALLSentenceList()[0]);
+            if (doc.GetALLSentenceList()[0].SegmentList.Count > 0) Show(doc.GetALLSentenceList()[0]);
             return 0;
         }
 
