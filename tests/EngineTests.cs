@@ -14,11 +14,7 @@ namespace saezuri.Tests
         {
             TestEnv.InStubs();
             Assert.True(CMecab.AvailableCheck());
-            CMecab mecab = new CMecab();
-            Assert.True(mecab.Analyze("本を読んだ人"), mecab.Error);
-
-            CSentence sentence = new CSentence("本を読んだ人");
-            sentence.ConvertTo(mecab.ResultText);
+            CSentence sentence = TestEnv.Analyze(new CMecab(), new CSentence("本を読んだ人"));
             Assert.Equal(new[] { "本", "を", "読ん", "だ", "人" }, Texts(sentence.MorphemeList));
             Assert.Equal("動詞-自立", sentence.MorphemeList[2].PosString);
             Assert.Equal("読む", sentence.MorphemeList[2].Basis);
@@ -71,11 +67,7 @@ namespace saezuri.Tests
         {
             TestEnv.InStubs();
             Assert.True(CJuman.AvailableCheck());
-            CJuman juman = new CJuman();
-            Assert.True(juman.Analyze("本を読んだ人"), juman.Error);
-
-            CSentence sentence = new CSentence("本を読んだ人");
-            sentence.ConvertTo(juman.ResultText);
+            CSentence sentence = TestEnv.Analyze(new CJuman(), new CSentence("本を読んだ人"));
             Assert.Equal(new[] { "本", "を", "読んだ", "人" }, Texts(sentence.MorphemeList));
             Assert.Equal("動詞", sentence.MorphemeList[2].Pos);
             Assert.Equal("読む", sentence.MorphemeList[2].Basis);
@@ -89,11 +81,7 @@ namespace saezuri.Tests
             TestEnv.InStubs();
             Assert.True(CJuman.AvailableCheck());
             Assert.True(CKNP.AvailableCheck());
-            CKNP knp = new CKNP();
-            Assert.True(knp.Analyze("本を読んだ人が来た。"), knp.Error);
-
-            CSentence sentence = new CSentence("本を読んだ人が来た。");
-            sentence.ConvertTo(knp.ResultText);
+            CSentence sentence = TestEnv.Analyze(new CKNP(), new CSentence("本を読んだ人が来た。"));
             Assert.Equal(new[] { "本を", "読んだ", "人が", "来た。" }, sentence.SegmentList.ConvertAll(s => s.Text));
             Assert.Equal(new[] { 1, 2, 3, -1 }, sentence.SegmentList.ConvertAll(s => s.ModifyIndex));
             Assert.Same(sentence.SegmentList[3], sentence.SegmentList[2].Modify);

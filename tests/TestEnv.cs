@@ -9,7 +9,7 @@ using Xunit;
 namespace saezuri.Tests
 {
     /// <summary>
-    /// Paths of the checkout, a scratch folder, and sentences analyzed through the CaboCha stand-in.
+    /// Paths of the checkout, a scratch folder, and sentences analyzed through an engine (CaboCha by default).
     /// </summary>
     public static class TestEnv
     {
@@ -47,9 +47,13 @@ namespace saezuri.Tests
         {
             InStubs();
             Assert.True(CCabocha.AvailableCheck());
-            CCabocha cabocha = new CCabocha();
-            Assert.True(cabocha.Analyze(sentence.Text), cabocha.Error);
-            Assert.True(sentence.ConvertTo(cabocha.ResultText));
+            return Analyze(new CCabocha(), sentence);
+        }
+
+        public static CSentence Analyze(NLPBASE nlp, CSentence sentence)
+        {
+            Assert.True(nlp.Analyze(sentence.Text), nlp.Error);
+            Assert.True(sentence.ConvertTo(nlp.ResultText));
             return sentence;
         }
 

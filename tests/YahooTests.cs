@@ -55,11 +55,7 @@ namespace saezuri.Tests
         public void MaGivesMorphemesWithReadings()
         {
             Assert.True(CYahooMA.Enabled);
-            CYahooMA ma = new CYahooMA("test-app");
-            Assert.True(ma.Analyze("本を読んだ人"), ma.Error);
-
-            CSentence sentence = new CSentence("本を読んだ人");
-            sentence.ConvertTo(ma.ResultText);
+            CSentence sentence = TestEnv.Analyze(new CYahooMA("test-app"), new CSentence("本を読んだ人"));
             Assert.Equal(new[] { "本", "を", "読ん", "だ", "人" }, sentence.MorphemeList.ConvertAll(m => m.Text));
             Assert.Equal("ホンヲヨンダヒト", sentence.Read);
             Assert.Equal("動詞", sentence.MorphemeList[2].Pos);
@@ -71,11 +67,7 @@ namespace saezuri.Tests
         public void DaGivesSegmentsWithHeads()
         {
             Assert.True(CYahooDA.Enabled);
-            CYahooDA da = new CYahooDA("test-app");
-            Assert.True(da.Analyze("本を読んだ人が来た。"), da.Error);
-
-            CSentence sentence = new CSentence("本を読んだ人が来た。");
-            sentence.ConvertTo(da.ResultText);
+            CSentence sentence = TestEnv.Analyze(new CYahooDA("test-app"), new CSentence("本を読んだ人が来た。"));
             Assert.Equal(new[] { "本を", "読んだ", "人が", "来た。" }, sentence.SegmentList.ConvertAll(s => s.Text));
             Assert.Equal(new[] { 1, 2, 3, -1 }, sentence.SegmentList.ConvertAll(s => s.ModifyIndex));
             Assert.Same(sentence.SegmentList[1], sentence.SegmentList[0].Modify);
