@@ -30,7 +30,7 @@ namespace saezuri.Tests
         [Fact]
         public void APluginDerivedFromIPluginBaseIsFoundCreatedAndCalled()
         {
-            CPluginInfo[] infos = CPluginInfo.FindPlugins(AppDomain.CurrentDomain.BaseDirectory);
+            CPluginInfo[] infos = CPluginInfo.FindPlugins(Path.GetDirectoryName(typeof(PluginTests).Assembly.Location));
             CPluginInfo info = Assert.Single(infos);
             Assert.Equal(typeof(FirstCharacterChecker).FullName, info.ClassName);
 

@@ -17,7 +17,7 @@ namespace saezuri.Tests
         {
             get
             {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                string dir = Path.GetDirectoryName(typeof(TestEnv).Assembly.Location);
                 while (!Directory.Exists(Path.Combine(dir, "stubs"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
                 return dir;
             }
