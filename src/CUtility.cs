@@ -261,15 +261,14 @@ namespace saezuri
             try
             {
                 string dirname = Path.GetDirectoryName(_filename);
-                // For a bare file name, GetDirectoryName returns an empty string. CreateDirectory
-                // then throws, and the method returns false.
-                if (!Directory.Exists(dirname)) Directory.CreateDirectory(dirname);
+                // For a bare file name, GetDirectoryName returns an empty string: the file goes to
+                // the current folder, and no folder is created.
+                if (!string.IsNullOrEmpty(dirname) && !Directory.Exists(dirname)) Directory.CreateDirectory(dirname);
 
                 System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(_data.GetType());
                 // FileMode.Create overwrites any existing file.
-                System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Create);
-                x.Serialize(f, _data);
-                f.Close();
+                using (System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Create))
+                    x.Serialize(f, _data);
             }
             catch (Exception e)
             {
@@ -293,9 +292,8 @@ namespace saezuri
             try
             {
                 System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(T));
-                System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Open);
-                ret = (T)x.Deserialize(f);
-                f.Close();
+                using (System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Open))
+                    ret = (T)x.Deserialize(f);
             }
             catch (Exception ex)
             {
@@ -317,12 +315,11 @@ namespace saezuri
             try
             {
                 string dirname = Path.GetDirectoryName(_filename);
-                if (!Directory.Exists(dirname)) Directory.CreateDirectory(dirname);
+                if (!string.IsNullOrEmpty(dirname) && !Directory.Exists(dirname)) Directory.CreateDirectory(dirname);
 
-                System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                bf.Serialize(f, _data);
-                f.Close();
+                using (System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                    bf.Serialize(f, _data);
             }
             catch (Exception e)
             {
@@ -344,13 +341,12 @@ namespace saezuri
 
             try
             {
-                System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 // The binder limits which types the stream may create. A type that is not allowed
                 // makes the load fail and return default(T).
                 bf.Binder = new SafeTypeBinder();
-                ret = (T)bf.Deserialize(f);
-                f.Close();
+                using (System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                    ret = (T)bf.Deserialize(f);
             }
             catch (Exception ex)
             {
@@ -363,7 +359,7 @@ namespace saezuri
         /// <summary>
         /// バイナリのロード時に許可する型を制限する
         /// </summary>
-        private sealed class SafeTypeBinder : System.Runtime.Serialization.SerializationBinder
+        internal sealed class SafeTypeBinder : System.Runtime.Serialization.SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {

@@ -52,6 +52,11 @@ namespace saezuri.Tests
             Assert.True(Directory.Exists(missing));
             File.WriteAllText(Path.Combine(missing, "readme.txt"), "no plugins");
             Assert.Null(CPluginInfo.FindPlugins(missing));
+
+            // Outside a web request, a working directory without plugins/ still names that folder.
+            Directory.SetCurrentDirectory(TestEnv.NewFolder());
+            Assert.Equal(Path.GetFullPath("plugins") + Path.DirectorySeparatorChar, IPluginBase.PluginFolder);
+            Assert.Null(CPluginInfo.FindPlugins(IPluginBase.PluginFolder));
         }
 
         static CCheck Check(params CCheck.RangePosition[] ranges)

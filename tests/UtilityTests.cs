@@ -79,6 +79,11 @@ namespace saezuri.Tests
             AssertHomonyms(CUtility.LoadData<CHomonymSet>(Path.Combine(dir, "h.xml")));
             Assert.True(CUtility.SaveDataBinary(Path.Combine(dir, "h.bin"), Homonyms()));
             AssertHomonyms(CUtility.LoadDataBinary<CHomonymSet>(Path.Combine(dir, "h.bin")));
+
+            // A plain file name saves into the current folder.
+            Directory.SetCurrentDirectory(dir);
+            Assert.True(CUtility.SaveData("plain.xml", Homonyms()));
+            AssertHomonyms(CUtility.LoadData<CHomonymSet>(Path.Combine(dir, "plain.xml")));
         }
 
         [Fact]

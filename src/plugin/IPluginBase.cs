@@ -159,8 +159,8 @@ namespace saezuri.plugin
                 string ret = Path.GetFullPath(".\\plugins\\");
 
                 // The fallback reads the current ASP.NET request, which exists only while a web
-                // request is being handled.
-                if (!Directory.Exists(ret)) ret = System.Web.HttpContext.Current.Server.MapPath("./Bin/plugins/");
+                // request is being handled; outside one the plugins folder stays as above.
+                if (!Directory.Exists(ret) && System.Web.HttpContext.Current != null) ret = System.Web.HttpContext.Current.Server.MapPath("./Bin/plugins/");
 
                 return Path.GetFullPath(ret);
             }
