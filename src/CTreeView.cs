@@ -132,6 +132,7 @@ namespace saezuri
 			// positioned and, with AutoSpace, resets the spacing used for them.
 			if(Tree == null) return;
 			
+			for(int i = Canvas.Controls.Count - 1; i >= 0; i--) Canvas.Controls[i].Dispose();
 			Canvas.Controls.Clear();
 			Rebuild();
 			Point sMaxPosition = NodePositionSet();
@@ -300,6 +301,7 @@ namespace saezuri
 				}
 			}
 			gs.Dispose();
+			hollowPath.Dispose();
 
 			// This overwrites DepthSpace and WidthSpace, so values set through those properties do
 			// not last while AutoSpace is on. Horizontal example: widest text 40.3 and tallest
@@ -313,8 +315,9 @@ namespace saezuri
                 }
                 else
                 {
-                    depthSpace = ((int)(szMaxHeight + 0.5)) / 2;
-                    widthSpace = (int)(szMaxWidth + 0.5);
+                    // szMaxWidth holds the text height here and szMaxHeight the text width.
+                    depthSpace = ((int)(szMaxWidth + 0.5)) / 2;
+                    widthSpace = (int)(szMaxHeight + 0.5);
                 }
             }
             #endregion
@@ -399,9 +402,9 @@ namespace saezuri
                 try
                 {
                     // Content moves with the mouse: dragging left 30 px raises HorizontalScroll by
-                    // 30. Negative values are clamped to 0. A value above Maximum throws
-                    // ArgumentOutOfRangeException, which the catch ignores.
-                    if (mp.X - e.X > 0) Canvas.HorizontalScroll.Value = sp.X + (mp.X - e.X);
+                    // 30. Values are clamped to 0 and, across, to Maximum, so the vertical update
+                    // still runs.
+                    if (mp.X - e.X > 0) Canvas.HorizontalScroll.Value = Math.Min(sp.X + (mp.X - e.X), Canvas.HorizontalScroll.Maximum);
                     else if (mp.X - e.X < 0) Canvas.HorizontalScroll.Value = Math.Max(sp.X + (mp.X - e.X), 0);
 
                     if (mp.Y - e.Y > 0) Canvas.VerticalScroll.Value = sp.Y + (mp.Y - e.Y);
@@ -493,7 +496,9 @@ namespace saezuri
         public static Bitmap DrawImage(CTree _tree,Color _backColor)
         {
             CTreeView treeView = new CTreeView(null, _tree);
-            return treeView.DrawImage(_backColor);
+            Bitmap bmap = treeView.DrawImage(_backColor);
+            treeView.Canvas.Dispose();
+            return bmap;
         }
     }//class
 }//namespace

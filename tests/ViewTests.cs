@@ -47,6 +47,22 @@ namespace saezuri.Tests
             AssertDraws(s => CTreeView.DrawImage(s.Tree, Color.White), (panel, s) => new CTreeView(panel, s.Tree).Draw());
         }
 
+        [Fact]
+        public void TreeViewDrawnAgainDisposesItsOldLabelsAndSpacesByTheText()
+        {
+            CTree tree = TestEnv.Cabocha(Long).Tree;
+            CTreeView across = new CTreeView(new Panel(), tree);
+            across.Draw();
+            Control old = across.Canvas.Controls[0];
+            across.Draw();
+            Assert.True(old.IsDisposed);
+
+            // Laid out downwards, siblings stand as far apart as the widest text.
+            CTreeView down = new CTreeView(new Panel(), tree) { Orientation = CTreeView.VIEWORIENTATION.VERTICAL };
+            down.Draw();
+            Assert.Equal(across.DepthSpace, down.WidthSpace);
+        }
+
         static void Raise(Control control, string name, int x)
         {
             typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic)
@@ -69,6 +85,22 @@ namespace saezuri.Tests
             Assert.Equal(4, view.Sentence.SegmentList.Count);
             Assert.Equal("図書館で借りた", view.Sentence.SegmentList[1].Text);
             Assert.Equal(5, panel.Controls.Count);
+        }
+
+        [Fact]
+        public void ANodeReleasedAfterAnImageExportSnapsBack()
+        {
+            Panel panel = new Panel();
+            CSentenceView view = new CSentenceView(panel, TestEnv.Cabocha(Long)) { Shape = CSentenceView.NODESHAPE.BAR, NodeSize = 6 };
+            view.Draw();
+            Assert.NotNull(view.DrawImage(Color.White));
+            Label label = panel.Controls.OfType<Label>().First();
+            int left = label.Left;
+
+            Raise(label, "OnMouseDown", 2);
+            Raise(label, "OnMouseMove", 4);
+            Raise(label, "OnMouseUp", 2);
+            Assert.Equal(left, label.Left);
         }
     }
 }

@@ -298,12 +298,14 @@ namespace saezuri.NLP
 		{
 			if (Sentence == null || Sentence.SegmentList.Count == 0) return;
 
-			// Old labels are taken off the canvas before the list is rebuilt, so every segment
-			// ends up with exactly one label.
+			// Old labels are taken off the canvas and disposed, with their shared bitmap, before the
+			// list is rebuilt, so every segment ends up with exactly one label.
+			if (NodeLabel.Count > 0) NodeLabel[0].Image.Dispose();
 			foreach (Label label in NodeLabel)
 			{
 				Label l = label;
 				Canvas.Controls.Remove(l);
+				l.Dispose();
 			}
 			NodeLabel.Clear();
 			for (int i = 0; i < Sentence.SegmentList.Count; i++)
@@ -383,10 +385,10 @@ namespace saezuri.NLP
             {
                 try
                 {
-                    // Dragging left or up scrolls forward, and the lower end is clamped at 0; a
-                    // value past the maximum throws and is caught below.
+                    // Dragging left or up scrolls forward, and the lower end is clamped at 0; across,
+                    // the upper end is clamped at the maximum, so the vertical update still runs.
                     if (mp.X - e.X > 0)
-                        Canvas.HorizontalScroll.Value = sp.X + (mp.X - e.X);
+                        Canvas.HorizontalScroll.Value = Math.Min(sp.X + (mp.X - e.X), Canvas.HorizontalScroll.Maximum);
                     else if (mp.X - e.X < 0)
                         Canvas.HorizontalScroll.Value = Math.Max(sp.X + (mp.X - e.X), 0);
 
@@ -528,7 +530,9 @@ namespace saezuri.NLP
             // A null panel makes the constructor create a hidden Panel that is only used for
             // layout.
             CClauseView test = new CClauseView(null, _sentence);
-            return test.DrawImage(_backColor);
+            Bitmap img = test.DrawImage(_backColor);
+            test.Canvas.Dispose();
+            return img;
         }
        
         #endregion

@@ -323,12 +323,17 @@ namespace saezuri.NLP
 			if ( Sentence == null || Sentence.SegmentList.Count == 0 )
 				return;
 
-			// Old labels are removed from the canvas before new ones are created, so repeated
-			// draws do not pile up controls.
+			// Old labels are removed from the canvas and disposed, with their shared bitmap and
+			// regions, before new ones are created, so repeated draws do not pile up controls.
+			if ( NodeLabel.Count > 0 )
+				NodeLabel[0].Image.Dispose();
 			foreach ( Label i in NodeLabel )
 			{
 				Label lbl = i;
 				Canvas.Controls.Remove(lbl);
+				lbl.Dispose();
+				if ( lbl.Region != null )
+					lbl.Region.Dispose();
 			}
 			NodeLabel.Clear();
 
@@ -351,7 +356,7 @@ namespace saezuri.NLP
 			// on it, so it stays transparent.
 			if ( Shape == NODESHAPE.BAR || Shape == NODESHAPE.NONE)
 			{
-				rect = new Rectangle(1, 1, NodeSize / 3 - 2, NodeSize - 2);
+				rect = new Rectangle(1, 1, Math.Max(NodeSize / 3 - 2, 1), NodeSize - 2);
 				viewbitmap = new Bitmap(NodeSize / 3, NodeSize);
 			}
 
@@ -402,6 +407,7 @@ namespace saezuri.NLP
 					NodeLabel[i].Region = new Region(rg);
 				}
 			}
+			rg.Dispose();
 
 			for ( int i = 0; i < Sentence.SegmentList.Count; i++ )
 			{
@@ -492,10 +498,10 @@ namespace saezuri.NLP
 
 			try
 			{
-				// Dragging left scrolls right; a negative target is clamped to 0, but there is no
-				// upper clamp, which is why overflow is caught below.
+				// Dragging left scrolls right; a negative target is clamped to 0, and across the
+				// upper end to the maximum, so the vertical update still runs.
 				if ( mp.X - e.X > 0 )
-					Canvas.HorizontalScroll.Value = sp.X + ( mp.X - e.X );
+					Canvas.HorizontalScroll.Value = Math.Min(sp.X + ( mp.X - e.X ), Canvas.HorizontalScroll.Maximum);
 				else if ( mp.X - e.X < 0 )
 					Canvas.HorizontalScroll.Value = Math.Max(sp.X + ( mp.X - e.X ), 0);
 
@@ -698,9 +704,10 @@ namespace saezuri.NLP
 						lefto = NodeLabel[p.Key].Left + (int)g.MeasureString(Sentence.SegmentList[p.Key].Text, Canvas.Font).Width + 8;
 					}
 				}
-				// Assumes the size marker added by Draw exists. Moving it keeps the scrollable
-				// extent in step with the re-laid width.
-				Canvas.Controls.Find("pnlSizeManagement", false)[0].Left = lefto + nodeSize;
+				// Moving the size marker added by Draw, when there is one (DrawImage clears it),
+				// keeps the scrollable extent in step with the re-laid width.
+				foreach ( Control marker in Canvas.Controls.Find("pnlSizeManagement", false) )
+					marker.Left = lefto + nodeSize;
 				DisplayLineAndText();
 			}
 		}
@@ -718,6 +725,8 @@ namespace saezuri.NLP
 
 			if ( Shape == NODESHAPE.NONE )
 				offset *= 2;
+			else if ( Shape == NODESHAPE.BAR )
+				offset = offset / 3;
 
 			points[0].X = NodeLabel[c].Left + offset;
 			points[0].Y = NodeLabel[c].Top - 1;
@@ -857,12 +866,15 @@ namespace saezuri.NLP
 		{
 			// Uses a throwaway panel because the canvas is null; layout and measurement still rely
 			// on that panel's font.
-			return new CSentenceView(null, _sentence)
+			CSentenceView view = new CSentenceView(null, _sentence)
 			{
 				Shape = NODESHAPE.BAR,
 				IsLineCurve = true,
 				PreviewVisible = false,
-			}.DrawImage(_backColor);
+			};
+			Bitmap image = view.DrawImage(_backColor);
+			view.Canvas.Dispose();
+			return image;
 		}
 		#endregion
 	}
