@@ -72,10 +72,9 @@ namespace saezuri.Example
                 case "knp": enabled = CKNP.Enabled; return new CKNP();
                 case "yahoo-ma":
                 case "yahoo-da":
-                    // CYahooDA checks CYahooMA's address, so that one is set first.
-                    if (address != null) CYahooMA.SearviceURL = address.TrimEnd('/') + "/MAService/V1/parse";
                     if (name == "yahoo-ma")
                     {
+                        if (address != null) CYahooMA.SearviceURL = address.TrimEnd('/') + "/MAService/V1/parse";
                         CYahooMA ma = new CYahooMA(appid);
                         enabled = CYahooMA.Enabled;
                         return ma;

@@ -34,7 +34,7 @@ namespace saezuri.Tests
             // 2 kanji in 3 characters, the line break left out: 66.6 is truncated to 66.
             Assert.Equal(66, CNLP.GetKanjiRate("漢字\r\nか"));
             Assert.Equal(0, CNLP.GetKanjiRate("\r\n"));
-            Dictionary<char, int> list = CNLP.GetKanjiContentList("本と本と人");
+            Dictionary<char, int> list = CNLP.GetKanjiContentList("本と本と人\n");
             Assert.Equal(2, list.Count);
             Assert.Equal(2, list['本']);
             Assert.Equal(1, list['人']);
@@ -80,6 +80,11 @@ namespace saezuri.Tests
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 6 }, sentence.MorphemeList.ConvertAll(m => m.Position));
             Assert.Equal(new[] { 0, 2, 4 }, sentence.SegmentList.ConvertAll(s => s.Position));
             Assert.Same(sentence.MorphemeList[1], sentence.MorphemeList[2].Prev);
+
+            // The placeholder sentence has empty lists.
+            Assert.Equal("", CSentence.NONE.Read);
+            Assert.Empty(CSentence.NONE.WordList);
+            Assert.Null(CSentence.NONE.SegmentFirst);
         }
 
         [Fact]
@@ -188,6 +193,10 @@ namespace saezuri.Tests
             set.SaveBinary(Path.Combine(dir, "h.bin"));
             foreach (CHomonymSet loaded in new[] { CHomonymSet.Load(Path.Combine(dir, "h.xml")), CHomonymSet.LoadBinary(Path.Combine(dir, "h.bin")) })
                 Assert.Equal(new[] { "機会" }, loaded.Find("きかい").ItemsTextExcept("機械", true));
+
+            // A binary file of a type that the loader does not allow is refused, not created.
+            Assert.True(CUtility.SaveDataBinary(Path.Combine(dir, "list.bin"), new System.Collections.ArrayList() { "機械" }));
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => CHomonymSet.LoadBinary(Path.Combine(dir, "list.bin")));
         }
 
         [Fact]

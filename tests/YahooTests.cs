@@ -46,7 +46,6 @@ namespace saezuri.Tests
         public YahooTests(YahooServer _server)
         {
             server = _server;
-            // CYahooDA checks CYahooMA's address, so that one is set first.
             CYahooMA.SearviceURL = server.Address + "/MAService/V1/parse";
             CYahooDA.SearviceURL = server.Address + "/DAService/V1/parse";
         }
@@ -83,6 +82,10 @@ namespace saezuri.Tests
             CYahooDA da = new CYahooDA(null);
             Assert.Equal("Yahoo ApplicationIDが設定されていません．", da.Error);
             Assert.False(da.Analyze("本を読んだ"));
+
+            // Instances made afterwards with an id still analyze.
+            Assert.True(new CYahooMA("test-app").Analyze("本を読んだ"));
+            Assert.True(new CYahooDA("test-app").Analyze("本を読んだ"));
         }
 
         [Fact]

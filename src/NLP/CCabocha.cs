@@ -85,6 +85,7 @@ namespace saezuri.NLP
                     if (regKey != null)
                     {
                         string reg_rc_path = (string)regKey.GetValue("cabocharc", "error");//CABOCHAの辞書へのパス
+                        regKey.Close();
                         //存在確認
                         if (File.Exists(reg_rc_path))
                         {
@@ -180,6 +181,7 @@ namespace saezuri.NLP
         {
             if (!_chunked.Contains("\r\n"))
                 return this.Analyze(_chunked); //1行なら普通に解析
+            OriginalSentence = _sentence;
             try
             {
                 //実行前のチェック

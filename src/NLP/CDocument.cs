@@ -484,23 +484,21 @@ namespace saezuri.NLP
         private void Save(string filename)
         {
             XmlSerializer xs = new XmlSerializer(typeof(CDocument));
-            FileStream tw = new FileStream(filename, FileMode.Create);
-            xs.Serialize(tw, this);
-            tw.Close();
+            using (FileStream tw = new FileStream(filename, FileMode.Create))
+                xs.Serialize(tw, this);
         }
         public static CDocument Load(string filename)
         {
             XmlSerializer xs = new XmlSerializer(typeof(CDocument));
-            FileStream tr = new FileStream(filename, FileMode.Open);
             XmlReaderSettings settings = new XmlReaderSettings();
             // Prohibiting DTDs and removing the resolver stops a loaded file from pulling in
             // external entities.
             settings.DtdProcessing = DtdProcessing.Prohibit;
             settings.XmlResolver = null;
-            XmlReader reader = XmlReader.Create(tr, settings);
-            CDocument c = (CDocument)xs.Deserialize(reader);
-            reader.Close();
-            tr.Close();
+            CDocument c;
+            using (FileStream tr = new FileStream(filename, FileMode.Open))
+            using (XmlReader reader = XmlReader.Create(tr, settings))
+                c = (CDocument)xs.Deserialize(reader);
             foreach (CSentence sentence in c.GetALLSentenceList())
                 if (!string.IsNullOrEmpty(sentence.ResultText)) sentence.ConvertTo(sentence.ResultText);
             return c;

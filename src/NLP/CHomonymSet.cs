@@ -74,19 +74,21 @@ namespace saezuri.NLP
         public static CHomonymSet Load(string filename)
         {
             System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(CHomonymSet));
-            System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open);
-            CHomonymSet set = (CHomonymSet)serializer.Deserialize(fs);
-            fs.Close();
+            CHomonymSet set;
+            using (System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open))
+                set = (CHomonymSet)serializer.Deserialize(fs);
 
             return set;
         }
 
         public static CHomonymSet LoadBinary(string filename)
         {
-            System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            CHomonymSet set = (CHomonymSet)formatter.Deserialize(fs);
-            fs.Close();
+            // Only the types that CUtility.LoadDataBinary allows may be created from the file.
+            formatter.Binder = new CUtility.SafeTypeBinder();
+            CHomonymSet set;
+            using (System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                set = (CHomonymSet)formatter.Deserialize(fs);
 
             return set;
         }

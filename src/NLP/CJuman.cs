@@ -60,11 +60,13 @@ namespace saezuri.NLP
             if (rk == null)
             {
                 // When the registry key is missing, ExePath keeps whatever value it had before.
+                Enabled = false;
                 return false;
             }
             // If the value is missing, "error\juman.exe" is built; it does not exist, so the
             // search falls through.
             url = (string)rk.GetValue("InstallLocation", "error") + @"\juman.exe";
+            rk.Close();
             if (File.Exists(url))
             {
                 ExePath = url;

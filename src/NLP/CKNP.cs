@@ -83,6 +83,7 @@ namespace saezuri.NLP
                 // A missing value yields the literal "error", which then fails the File.Exists
                 // check instead of throwing.
                 String sDir = (string)rkey.GetValue("InstallLocation", "error");
+                rkey.Close();
                 if (System.IO.File.Exists(sDir + "\\knp.exe"))
                 {
                     ExePath = sDir + "\\knp.exe";
@@ -93,6 +94,7 @@ namespace saezuri.NLP
             else
             {
                 //No Regist
+                Enabled = false;
                 return false;
             }
             // Reached only when the registry key exists but holds no usable path; leaves a bare

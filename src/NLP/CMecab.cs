@@ -55,15 +55,18 @@ namespace saezuri.NLP
 
             /* デフォルトがだめならレジストリを使う */
             Microsoft.Win32.RegistryKey regkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\MeCab");
-            // The early false returns leave ExePath and Enabled unchanged.
+            // The early false returns leave ExePath unchanged and turn Enabled off.
             if(regkey == null) {
                 //DO NOTHING ( マシン単位でのMECAB登録がない )
+                Enabled = false;
                 return false;
             }
 
             string exe = (string)regkey.GetValue("mecabrc", "error");
+            regkey.Close();
             if (!File.Exists(exe))
             {
+                Enabled = false;
                 return false;
             }
             else

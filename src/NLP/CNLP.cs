@@ -317,7 +317,7 @@ namespace saezuri.NLP
           {
             // Each UTF-16 unit is tested alone, so a surrogate half never counts as kanji but
             // still counts in the length.
-            if(Regex.IsMatch(s[i].ToString(), @"^\p{IsCJKUnifiedIdeographs}*$")) kanjiCnt++;
+            if(Regex.IsMatch(s[i].ToString(), @"^\p{IsCJKUnifiedIdeographs}*\z")) kanjiCnt++;
           }
           // Keeps one decimal, then the int cast drops it. For 7 kanji in 30 characters: 7/30 =
           // 0.2333, times 1000 gives 233, divided by 10 gives 23.3, and 23 is returned.
@@ -340,7 +340,7 @@ namespace saezuri.NLP
       for (int i = 0; i < _text.Length; i++)
       {
         char c = _text[i];
-        if (Regex.IsMatch(c.ToString(), @"^\p{IsCJKUnifiedIdeographs}*$"))
+        if (Regex.IsMatch(c.ToString(), @"^\p{IsCJKUnifiedIdeographs}*\z"))
         {
           // The result has one entry per distinct character, starting at 1.
           if (!retlist.ContainsKey(_text[i])) retlist.Add(_text[i], 1);

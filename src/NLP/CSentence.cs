@@ -608,6 +608,9 @@ namespace saezuri.NLP
             {
                 CClause clause = _AnalyzeClause(chains[i], Clause);
                 Clause.ClauseList.Add(clause);
+                clause.Modify = Clause;
+                if (!Clause.ModifiedList.Contains(clause))
+                    Clause.ModifiedList.Add(clause);
             }
 
             Clause.ContainCountUpdate();

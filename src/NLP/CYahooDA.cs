@@ -32,8 +32,7 @@ namespace saezuri.NLP
             bool result = false;
             try
             {
-                // The check uses CYahooMA's URL, not this class's own.
-                string json = w.DownloadString(CYahooMA.SearviceURL);
+                string json = w.DownloadString(SearviceURL);
             }
             catch (Exception e)
             {
@@ -54,16 +53,14 @@ namespace saezuri.NLP
         {
             //使える条件を満たさない時
             ApplicationID = _ApplicationID;
-            if (!CYahooMA.Enabled)
+            if (!Enabled)
             {
                 Error = "Yahoo係り受け解析サービスに接続できません";
             }
             //ApplicationIDが空白の時
             if (string.IsNullOrEmpty(ApplicationID))
             {
-                // This setter is static, so an empty ID disables the service for every instance,
-                // including ones created afterwards.
-                Enabled = false;
+                // Only this instance refuses to analyze (see Analyze); Enabled is shared by all.
                 Error = "Yahoo ApplicationIDが設定されていません．";
             }
         }
@@ -91,9 +88,9 @@ namespace saezuri.NLP
             catch (Exception e)
             {
                 Error = "Yahoo係り受け解析サービスの実行中にエラーが発生しました．" + e.Message;
+                w.Dispose();
                 return false;
             }
-            // Not reached when the download throws, so in that case the WebClient is not disposed.
             w.Dispose();
             if (json != null)
             {
@@ -109,7 +106,7 @@ namespace saezuri.NLP
             try
             {
                 //実行可能かどうか
-                if (!Enabled)
+                if (!Enabled || string.IsNullOrEmpty(ApplicationID))
                 {
                     Error = "実行可能状態ではないのに，解析しようとしています";
                     return false;

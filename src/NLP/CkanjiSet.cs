@@ -90,18 +90,20 @@ namespace saezuri.NLP
         public static CkanjiSet Load(string filename)
         {
             System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(CkanjiSet));
-            System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open);
-            CkanjiSet _set = (CkanjiSet)serializer.Deserialize(fs);
-            fs.Close();
+            CkanjiSet _set;
+            using (System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open))
+                _set = (CkanjiSet)serializer.Deserialize(fs);
             return _set;
         }
 
         public static CkanjiSet LoadBinary(string filename)
         {
-            System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            CkanjiSet _set = (CkanjiSet)formatter.Deserialize(fs);
-            fs.Close();
+            // Only the types that CUtility.LoadDataBinary allows may be created from the file.
+            formatter.Binder = new CUtility.SafeTypeBinder();
+            CkanjiSet _set;
+            using (System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                _set = (CkanjiSet)formatter.Deserialize(fs);
             return _set;
         }
 

@@ -40,8 +40,8 @@ namespace saezuri.NLP {
             string res = null;
 
             for (int i = 0; i <= 4; i++) {
+                Process myProcess = null;
                 try {
-                    Process myProcess;
                     System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
 
                     startInfo.CreateNoWindow = true;
@@ -78,6 +78,7 @@ namespace saezuri.NLP {
                         break;
                     }
                 } catch {
+                    if (myProcess != null) myProcess.Dispose();
                     //メモリが足りずに実行できなかった場合にはここにくる．
                     //プロセスが途中で中断しているので，もう一度
                     System.Threading.Thread.Sleep(500);
@@ -136,9 +137,7 @@ namespace saezuri.NLP {
             }
 
             if (String.IsNullOrEmpty(ApplicationID)) {
-                // Enabled is static, so an empty ID disables analysis for every instance,
-                // including ones created later.
-                Enabled = false;
+                // Only this instance refuses to analyze (see Analyze); Enabled is shared by all.
                 Error = "Yahoo ApplicationIDが設定されていません．";
             }
         }
@@ -157,6 +156,7 @@ namespace saezuri.NLP {
                 result = web.DownloadString(url);
             } catch (Exception ex) {
                 Error = "Yahoo形態素解析サービスの実行中にエラーが発生しました．" + ex.Message;
+                web.Dispose();
                 return false;
             }
 
@@ -176,7 +176,7 @@ namespace saezuri.NLP {
         public override bool Analyze(string _sentence) {
             try {
                 //実行可能な状態ではない場合
-                if (!Enabled) {
+                if (!Enabled || String.IsNullOrEmpty(ApplicationID)) {
                     Error = "実行可能状態ではないのに，解析しようとしています";
                     return false;
                 }
