@@ -183,13 +183,13 @@ namespace saezuri
             {
                 if (Environment.OSVersion.Platform == PlatformID.Win32NT)
                 {
-                    String archtecture =
+                    String architecture =
                         Environment.GetEnvironmentVariable(
                           "PROCESSOR_ARCHITECTURE",
                           EnvironmentVariableTarget.Machine);
                     // This reads the machine-level variable. A missing value is treated as 32-bit.
-                    if (archtecture == null || (
-                          archtecture == "x86"))
+                    if (architecture == null || (
+                          architecture == "x86"))
                     {
                         return false; // 32ビット
                     }
@@ -201,7 +201,6 @@ namespace saezuri
 
         static CUtility()
         {
-            colorList = new List<Color>();
             colorList = new List<Color>();
             // ColorList keeps the same order as the enum declaration.
             string[] names = Enum.GetNames(typeof(CUtility.ColorName));
@@ -270,10 +269,9 @@ namespace saezuri
                 using (System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Create))
                     x.Serialize(f, _data);
             }
-            catch (Exception e)
+            catch
             {
                 // The exception is discarded; callers only see false.
-                string temp = e.ToString();
                 return false;
             }
             return true;
@@ -295,9 +293,8 @@ namespace saezuri
                 using (System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Open))
                     ret = (T)x.Deserialize(f);
             }
-            catch (Exception ex)
+            catch
             {
-                string temp = ex.ToString();
             }
             return ret;
         }
@@ -321,9 +318,8 @@ namespace saezuri
                 using (System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                     bf.Serialize(f, _data);
             }
-            catch (Exception e)
+            catch
             {
-                string temp = e.ToString();
                 return false;
             }
             return true;
@@ -348,9 +344,8 @@ namespace saezuri
                 using (System.IO.FileStream f = new System.IO.FileStream(_filename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                     ret = (T)bf.Deserialize(f);
             }
-            catch (Exception ex)
+            catch
             {
-                string temp = ex.ToString();
             }
 
             return ret;

@@ -22,8 +22,7 @@ namespace saezuri.plugin
         /// </summary>
         public List<CExercise> ExerciseList { get; private set; }
         /// <summary>
-        /// Measured in units the shown code does not fix; only stored here, never checked against
-        /// elapsed time.
+        /// Its unit is not fixed here; it is only stored, never checked against elapsed time.
         /// </summary>
         public int TotalLimitTime { get; set; }
         public bool CanBack { get; set; }
