@@ -30,13 +30,13 @@ namespace saezuri.NLP
         /// <summary>
         /// CaboChaの実行可能状態かどうか
         /// </summary>
-        public new static bool Enabled { get { return _enabled; } private set { _enabled = value; } }
+        public static bool Enabled { get { return _enabled; } private set { _enabled = value; } }
 
         /// <summary>
         /// CaboChaのバージョンを返す
         /// CaboChaが見つからないときは，空文字列を返す
         /// </summary>
-        public new static string Version
+        public static string Version
         {
             get
             {

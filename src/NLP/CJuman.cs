@@ -33,25 +33,25 @@ namespace saezuri.NLP
         /// <returns></returns>
         public static bool AvailableCheck()
         {
-            //指定が相対パスurl
-            string am = Path.GetFullPath(".");
-            am += (am.EndsWith("\\")) ? "" : "\\";
-            string url = am + @"juman\juman.exe";
-            string url1 = am + @"juman\dic\jumanrc";
-            if (File.Exists(url) && File.Exists(url1))
+            //指定が相対パス
+            string curdir = Path.GetFullPath(".");
+            curdir += (curdir.EndsWith("\\")) ? "" : "\\";
+            string exefile = curdir + @"juman\juman.exe";
+            string rcfile = curdir + @"juman\dic\jumanrc";
+            if (File.Exists(exefile) && File.Exists(rcfile))
             {
                 // The relative rc path is passed with -r and is resolved against the working
                 // directory of the JUMAN process.
                 RCPath = @".\dic\jumanrc";
-                ExePath = url;
+                ExePath = exefile;
                 Enabled = true;
                 return Enabled;
             }
             //次にC:\Program Files\juman\juman.exeを探索
-            url = @"C:\Program Files\juman\juman.exe";
-            if (File.Exists(url))
+            exefile = @"C:\Program Files\juman\juman.exe";
+            if (File.Exists(exefile))
             {
-                ExePath = url;
+                ExePath = exefile;
                 Enabled = true;
                 return Enabled;
             }
@@ -65,11 +65,11 @@ namespace saezuri.NLP
             }
             // If the value is missing, "error\juman.exe" is built; it does not exist, so the
             // search falls through.
-            url = (string)rk.GetValue("InstallLocation", "error") + @"\juman.exe";
+            exefile = (string)rk.GetValue("InstallLocation", "error") + @"\juman.exe";
             rk.Close();
-            if (File.Exists(url))
+            if (File.Exists(exefile))
             {
-                ExePath = url;
+                ExePath = exefile;
                 Enabled = true;
                 return Enabled;
             }
@@ -110,10 +110,10 @@ namespace saezuri.NLP
                     return false;
                 }
                 // -r is added only when an rc file was found next to the bundled executable.
-                string json = CommandExecute(ExePath, ((string.IsNullOrEmpty(RCPath)) ? "" :"-r \"" + RCPath + "\" " )+ Argument, _sentence);
-                if (json != null)
+                string result = CommandExecute(ExePath, ((string.IsNullOrEmpty(RCPath)) ? "" :"-r \"" + RCPath + "\" " )+ Argument, _sentence);
+                if (result != null)
                 {
-                    ResultText = json;
+                    ResultText = result;
                     return true;
                 }
                 Error = "JUMANの実行中にエラーが発生しました．";

@@ -22,7 +22,7 @@ namespace saezuri.NLP
         /// <summary>
         /// 実行パス.
         /// </summary>
-        public static new string ExePath
+        public static string ExePath
         {
             get { return _ExePath; }
             set { _ExePath = value; }
@@ -32,7 +32,7 @@ namespace saezuri.NLP
         /// 実行可能状態ですか？
         /// 実行パスのを設定すると，自動で適当な値に設定する．
         /// </summary>
-        public static new bool Enabled
+        public static bool Enabled
         {
             get { return _Enabled; }
             private set { _Enabled = value; }
@@ -42,7 +42,7 @@ namespace saezuri.NLP
         /// バージョンを取得
         /// Ver2.0以降のみ対応
         /// </summary>
-        public new static string Version
+        public static string Version
         {
             get { return GetVersion(ExePath); }
         }

@@ -62,16 +62,16 @@ namespace saezuri.NLP
                 return false;
             }
 
-            string exe = (string)regkey.GetValue("mecabrc", "error");
+            string rcpath = (string)regkey.GetValue("mecabrc", "error");
             regkey.Close();
-            if (!File.Exists(exe))
+            if (!File.Exists(rcpath))
             {
                 Enabled = false;
                 return false;
             }
             else
             {
-                exefile = Path.GetDirectoryName(exe).TrimEnd('\\');
+                exefile = Path.GetDirectoryName(rcpath).TrimEnd('\\');
                 // The exe sits in bin beside the parent of the rc file's folder: C:\X\etc\mecabrc
                 // gives C:\X\bin\mecab.exe.
                 exefile = exefile.Substring(0, exefile.LastIndexOf('\\')) + @"\bin\mecab.exe";
@@ -125,7 +125,7 @@ namespace saezuri.NLP
                 //プログラム自体が暴走する．
                 //回避のためにバイト数を計算し，これがある値を超えている場合はMECABを実行する時にバッファを指定して解消する．
 
-                int _bytes = Encoding.GetEncoding(932).GetByteCount(_sentence);
+                int _bytes = CNLP.CODE_SJIS.GetByteCount(_sentence);
                 // Input of 8192 or more code page 932 bytes gets a larger buffer with 128 bytes
                 // spare: 9000 bytes give " -b 9128".
                 string _optstr = (_bytes >= 8192) ? string.Format(@" -b {0}", _bytes + 128) : "";   //2013.11.24 (ひと手間掛けて,お化けが出る現象を回避）

@@ -223,12 +223,12 @@ namespace saezuri.NLP
       if (eucCnt > sjisCnt && eucCnt > utf8Cnt)
       {
         //EUC-JP
-        return System.Text.Encoding.GetEncoding(51932);
+        return CNLP.CODE_EUC;
       }
       else if (sjisCnt > eucCnt && sjisCnt > utf8Cnt)
       {
         //SJIS
-        return System.Text.Encoding.GetEncoding(932);
+        return CNLP.CODE_SJIS;
       }
       else if (utf8Cnt > eucCnt && utf8Cnt > sjisCnt)
       {

@@ -32,7 +32,7 @@ namespace saezuri.NLP
             bool result = false;
             try
             {
-                string json = w.DownloadString(SearviceURL);
+                w.DownloadString(SearviceURL);
             }
             catch (Exception e)
             {
@@ -76,14 +76,14 @@ namespace saezuri.NLP
 
             System.Net.WebClient w = new System.Net.WebClient();
             w.Encoding = System.Text.Encoding.UTF8;
-            string json = "";
+            string result = "";
             try
             {
                 // The sentence is escaped so that Japanese text and reserved characters survive
                 // the query string.
                 string text = Uri.EscapeDataString(_sentence);
                 string url = string.Format("{0}?appid={1}&sentence={2}", SearviceURL, ApplicationID, text);
-                json = w.DownloadString(url);
+                result = w.DownloadString(url);
             }
             catch (Exception e)
             {
@@ -92,9 +92,9 @@ namespace saezuri.NLP
                 return false;
             }
             w.Dispose();
-            if (json != null)
+            if (result != null)
             {
-                ResultText = json;
+                ResultText = result;
                 return true;
             }
             Error = "Yahoo係り受け解析サービスの実行中にエラーが発生しました．";

@@ -105,18 +105,18 @@ namespace saezuri.NLP {
 
             System.Net.WebClient web = new System.Net.WebClient();
             web.Encoding = Encoding.UTF8;
-            bool jar_error = false;
+            bool unauthorized = false;
             try {
                 web.DownloadString(SearviceURL);
             } catch (Exception ex) {
-                if (ex.Message.Contains("401")) jar_error = true;
+                if (ex.Message.Contains("401")) unauthorized = true;
             }
 
             web.Dispose();
 
             // A 401 reply counts as available, since this probe sends no appid; a successful
             // download or any other error returns false.
-            if (!jar_error) return false; //正常に取ってこれない場合(401なら正常応答)
+            if (!unauthorized) return false; //正常に取ってこれない場合(401なら正常応答)
 
             return true;
         }
