@@ -109,43 +109,43 @@ namespace saezuri.NLP
         /// </summary>
         private void Initialize_ForMECAB(String _line)
         {
-            String[] temp1 = _line.Split(new char[] { '\t' });
+            String[] columns = _line.Split(new char[] { '\t' });
             // A tab-split line yields 2 or 3 fields; other lines such as EOS leave every property
             // null.
-            if (temp1.Length == 2 || temp1.Length == 3)
+            if (columns.Length == 2 || columns.Length == 3)
             {
-                String[] temp2 = temp1[1].Split(new char[] { ',' });
+                String[] features = columns[1].Split(new char[] { ',' });
                 // Nine comma fields mean a known word; seven ending in "*" mean an unknown word,
                 // where reading and base form fall back to the surface text.
-                if (temp2.Length == 9)
+                if (features.Length == 9)
                 {
                     //解析済み
-                    Text = temp1[0];
-                    Read = temp2[7];
-                    Basis = temp2[6];
-                    Pos = temp2[0];
-                    Pos1 = temp2[1];
-                    Pos2 = temp2[2];
-                    Pos3 = temp2[3];
-                    InflectedType = temp2[4];
-                    InflectedForms = temp2[5];
+                    Text = columns[0];
+                    Read = features[7];
+                    Basis = features[6];
+                    Pos = features[0];
+                    Pos1 = features[1];
+                    Pos2 = features[2];
+                    Pos3 = features[3];
+                    InflectedType = features[4];
+                    InflectedForms = features[5];
                     // Only the last field can carry the carriage return from Windows line endings.
-                    Pronunciation = temp2[8].TrimEnd(new char[] { '\r' });
+                    Pronunciation = features[8].TrimEnd(new char[] { '\r' });
                     Supplement = "";
                 }
-                else if (temp2.Length == 7 && temp2[6] == "*")
+                else if (features.Length == 7 && features[6] == "*")
                 {
                     //解析できなかった場合
-                    Text = temp1[0];
-                    Read = temp1[0];
-                    Basis = temp1[0];
-                    Pos = temp2[0];
-                    Pos1 = temp2[1];
-                    Pos2 = temp2[2];
-                    Pos3 = temp2[3];
+                    Text = columns[0];
+                    Read = columns[0];
+                    Basis = columns[0];
+                    Pos = features[0];
+                    Pos1 = features[1];
+                    Pos2 = features[2];
+                    Pos3 = features[3];
 
-                    InflectedType = temp2[4];
-                    InflectedForms = temp2[5];
+                    InflectedType = features[4];
+                    InflectedForms = features[5];
 
                     Pronunciation = "";
                     Supplement = "";
@@ -157,35 +157,35 @@ namespace saezuri.NLP
         /// </summary>
         private void Initialize_ForJUMAN(String _line)
         {
-            String[] temp = _line.Split(new char[] { ' ' });
+            String[] fields = _line.Split(new char[] { ' ' });
             // Fewer than eleven space-separated fields, such as a Juman EOS line, leaves all
             // properties null.
-            if (temp.Length >= 11)
+            if (fields.Length >= 11)
             {
-                Text = temp[0];
-                Read = temp[1];
-                Basis = temp[2];
-                Pos = temp[3];
+                Text = fields[0];
+                Read = fields[1];
+                Basis = fields[2];
+                Pos = fields[3];
                 // Even indices hold names and odd indices numeric IDs, so only names are kept; "*"
                 // placeholders become empty.
-                Pos1 = temp[5].Trim(new char[] { '*' });        //品詞細分類
-                InflectedType = temp[7].Trim(new char[] { '*' });   //活用型
-                InflectedForms = temp[9].Trim(new char[] { '*' });  //活用形
+                Pos1 = fields[5].Trim(new char[] { '*' });        //品詞細分類
+                InflectedType = fields[7].Trim(new char[] { '*' });   //活用型
+                InflectedForms = fields[9].Trim(new char[] { '*' });  //活用形
 
                 //対象外の文字列
                 Pronunciation = "";
                 Supplement = "";
 
                 //補足があるのか
-                if (temp.Length >= 12 && temp[11] != "NIL")
+                if (fields.Length >= 12 && fields[11] != "NIL")
                 {
-                    for (int i = 11; i < temp.Length; i++)
+                    for (int i = 11; i < fields.Length; i++)
                     {
                         // Feature tags in angle brackets are skipped; remaining words are joined
                         // with single spaces.
-                        if (temp[i].StartsWith("<") == false)
+                        if (fields[i].StartsWith("<") == false)
                         {
-                            Supplement += temp[i] + " ";
+                            Supplement += fields[i] + " ";
                         }
                     }
                     Supplement = Supplement.Trim();

@@ -254,12 +254,12 @@ namespace saezuri.NLP
         public CSegment(string _information, int _index, TOOL _tool) : this()
         {
             // A tool value not handled here leaves every field at its default.
-            if (_tool == TOOL.KNP) CPhrase_ForKNP(_information, _index);
-            if (_tool == TOOL.CABOCHA) CPhrase_ForCabocha(_information, _index);
-            if (_tool == TOOL.YAHOO_DA) CPhrase_ForYahooDA(_information, _index);
+            if (_tool == TOOL.KNP) Initialize_ForKNP(_information, _index);
+            if (_tool == TOOL.CABOCHA) Initialize_ForCabocha(_information, _index);
+            if (_tool == TOOL.YAHOO_DA) Initialize_ForYahooDA(_information, _index);
         }
 
-        private void CPhrase_ForKNP(string _information, int _index)
+        private void Initialize_ForKNP(string _information, int _index)
         {
             this.Information = _information;
             string[] sa_information = _information.Split(' ');
@@ -290,7 +290,7 @@ namespace saezuri.NLP
             this.ModifyLength = this.ModifyIndex - this.Index;
         }
 
-        private void CPhrase_ForCabocha(string _information, int _index)
+        private void Initialize_ForCabocha(string _information, int _index)
         {
             this.Information = _information;
             string[] sa_information = _information.Split(' ');
@@ -315,7 +315,7 @@ namespace saezuri.NLP
                 return;
             }
         }
-        private void CPhrase_ForYahooDA(string _information, int _index)
+        private void Initialize_ForYahooDA(string _information, int _index)
         {
             this.Information = _information;
             try

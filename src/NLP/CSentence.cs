@@ -9,17 +9,17 @@ namespace saezuri.NLP
     /// </summary>
     public class CSentence
     {
-        private static CSentence NONE1;
+        private static CSentence none;
 
         //Base Propaty
-        private string Text1;
+        private string text;
         /// <summary>
         /// 文字列
         /// </summary>
         public string Text
         {
-            get => Text1;
-            set => Text1 = value;
+            get => text;
+            set => text = value;
         }
         public string TextRaw
         {
@@ -32,11 +32,10 @@ namespace saezuri.NLP
                 textRaw = value;
             }
         }
-        private string textRaw1;
-        private string textRaw { get => textRaw1; set => textRaw1 = value; }
+        private string textRaw;
 
-        private string ResultText1;
-        public string ResultText { get => ResultText1; set => ResultText1 = value; }
+        private string resultText;
+        public string ResultText { get => resultText; set => resultText = value; }
 
         public string Read
         {
@@ -70,32 +69,32 @@ namespace saezuri.NLP
         /// Clause.SegmentにもSegmentが格納されているほか
         /// 各形態素での格納場所が異なるので注意
         /// </summary>
-        private List<CSegment> SegmentList1;
+        private List<CSegment> segmentList;
         [System.Xml.Serialization.XmlIgnore]
         public List<CSegment> SegmentList
         {
-            get => SegmentList1;
-            private set => SegmentList1 = value;
+            get => segmentList;
+            private set => segmentList = value;
         }
         public CSegment SegmentFirst => SegmentList.Count == 0 ? null : SegmentList[0];
         public CSegment SegmentLast => SegmentList.Count == 0 ? null : SegmentList[SegmentList.Count - 1];
 
-        private List<CMorpheme> MorphemeList1;
+        private List<CMorpheme> morphemeList;
         [System.Xml.Serialization.XmlIgnore]
         public List<CMorpheme> MorphemeList
         {
-            get => MorphemeList1;
-            private set => MorphemeList1 = value;
+            get => morphemeList;
+            private set => morphemeList = value;
         }
         public CMorpheme MorphemeFirst => MorphemeList.Count == 0 ? null : MorphemeList[0];
         public CMorpheme MorphemeLast => MorphemeList.Count == 0 ? null : MorphemeList[MorphemeList.Count - 1];
 
-        private CClause Clause1;
+        private CClause clause;
         [System.Xml.Serialization.XmlIgnore]
         public CClause Clause
         {
-            get => Clause1;
-            private set => Clause1 = value;
+            get => clause;
+            private set => clause = value;
         }
 
         [System.Xml.Serialization.XmlIgnore]
@@ -121,26 +120,25 @@ namespace saezuri.NLP
                 return tree;
             }
         }
-        private CTree tree1;
-        private CTree tree { get => tree1; set => tree1 = value; }
-        private object Tag1;
+        private CTree tree;
+        private object tag;
         /// <summary>
         /// Tagに意味はありません。
         /// ユーザーが自由にできます。
         /// </summary>
-        public object Tag { get => Tag1; set => Tag1 = value; }
-        private List<saezuri.plugin.CCheck> CheckList1;
+        public object Tag { get => tag; set => tag = value; }
+        private List<saezuri.plugin.CCheck> checkList;
         public List<saezuri.plugin.CCheck> CheckList
         {
-            get => CheckList1;
-            private set => CheckList1 = value;
+            get => checkList;
+            private set => checkList = value;
         }
 
         // Static
         /// <summary>
         /// null存在回避用
         /// </summary>
-        public static CSentence NONE { get => NONE1; private set => NONE1 = value; }
+        public static CSentence NONE { get => none; private set => none = value; }
         private CSentence() : this(null) { }
         static CSentence()
         {
@@ -211,49 +209,49 @@ namespace saezuri.NLP
             }
         }
         /// <summary>
-        /// 解析結果の変換(JUMANの結果)
+        /// 解析結果の変換(KNPの結果)
         /// </summary>
         private void AnalyzeResultConvertKnp()
         {
             string[] _data = ResultText.Replace("\r\n", "\n").Split('\n');
 
-            StringBuilder _strBuilder = new StringBuilder();
+            StringBuilder _dataBuilder = new StringBuilder();
             bool todata = false;
-            StringBuilder _strBuilder2 = new StringBuilder();
-            int depMararea = 0;
+            StringBuilder _matrixBuilder = new StringBuilder();
+            int matrixArea = 0;
             foreach (string s in _data)
             {
                 if (s == "<Case Structure Analysis Data>")
                     break;
                 else if (s.StartsWith("# S-ID:"))
                     todata = true;
-                else if (s.StartsWith("<< DPND MATRIX >>") && _strBuilder2.Length == 0)
-                    depMararea = 1;
-                else if (s.StartsWith("-") && depMararea != -1)
+                else if (s.StartsWith("<< DPND MATRIX >>") && _matrixBuilder.Length == 0)
+                    matrixArea = 1;
+                else if (s.StartsWith("-") && matrixArea != -1)
                 {
-                    depMararea++;
-                    if (depMararea == 4) depMararea = -1;
+                    matrixArea++;
+                    if (matrixArea == 4) matrixArea = -1;
                 }
                 else
                 {
-                    if (depMararea > 0) _strBuilder2.AppendLine(s);
-                    if (todata) _strBuilder.AppendLine(s);
+                    if (matrixArea > 0) _matrixBuilder.AppendLine(s);
+                    if (todata) _dataBuilder.AppendLine(s);
                 }
             }
 
-            if (_strBuilder.Length != 0)
+            if (_dataBuilder.Length != 0)
             {
                 //ここから解析
-                _AnalyzeResultConvertKnp(_strBuilder.ToString());
+                _AnalyzeResultConvertKnp(_dataBuilder.ToString());
             }
         }
         private void _AnalyzeResultConvertKnp(string _data)
         {
             CMorpheme _morpheme = null;
             CSegment _segment = null;
-            string[] _data2 = _data.Replace("\r\n", "\n").Split('\n');
+            string[] _lines = _data.Replace("\r\n", "\n").Split('\n');
             int _id = 0;
-            foreach (string s in _data2)
+            foreach (string s in _lines)
             {
                 if (s.StartsWith("* "))
                 {
@@ -892,8 +890,6 @@ namespace saezuri.NLP
         //解析プログラムの種類判定
         private TOOL GetToolType()
         {
-            TOOL _tool = TOOL.NONE;
-
             //cabocha判定
             if (ResultText.StartsWith("* 0"))
                 return TOOL.CABOCHA;
@@ -932,7 +928,7 @@ namespace saezuri.NLP
 
                 return TOOL.JUMAN;
             }
-            return _tool;
+            return TOOL.NONE;
         }
 
         /// <summary>

@@ -12,14 +12,14 @@ namespace saezuri.NLP
     public class CNode
     {
         /// <summary>
-        /// Raw payload. Node&lt;Type&gt;() throws on a type mismatch, and also on null when Type is
+        /// Raw payload. Node&lt;T&gt;() throws on a type mismatch, and also on null when T is
         /// a value type.
         /// </summary>
         object node;
 
-        public Type Node<Type>()
+        public T Node<T>()
         {
-            return (Type)node;
+            return (T)node;
         }
         public void Node(object _node)
         {
@@ -275,9 +275,9 @@ namespace saezuri.NLP
             this.toNode = _to;
         }
 
-        public Type Link<Type>()
+        public T Link<T>()
         {
-            return (Type)link;
+            return (T)link;
         }
         public void Link(object _link)
         {
