@@ -45,7 +45,7 @@ namespace saezuri.NLP
 		{
 			get
 			{
-				return (string)CLAUSETYPESTRING[(int)Type];
+				return CLAUSETYPESTRING[(int)Type];
 			}
 		}
 		

@@ -255,8 +255,7 @@ namespace saezuri.NLP
         /// <param name="_text"></param>
         public void ConvertShortEssay(string _text)
         {
-            List<List<string>> tempResult = DivideShortEssay(_text);
-            ConvertShortEssay(tempResult);
+            ConvertShortEssay(DivideShortEssay(_text));
         }
         /// <summary>
         /// DivideShortEssayで分割したものを使い，文書へと変形する
@@ -294,10 +293,8 @@ namespace saezuri.NLP
         public static List<List<string>> DivideShortEssay(string _text)
         {
             List<List<string>> result = new List<List<string>>();
-            List<string> paragraph = null;
             List<int> ParagraphIndex = GetParagraphIndex(_text);
             List<string> paragraphProvisional = new List<string>();
-            int startIndex = 0;
             // Each paragraph runs from its start index up to the next start index; the last one
             // runs to the end of the text.
             for (int i = 0; i < ParagraphIndex.Count - 1; i++)
@@ -309,7 +306,6 @@ namespace saezuri.NLP
 
             foreach (string text in paragraphProvisional)
             {
-                paragraph = new List<string>();
                 // Paragraphs made only of whitespace are skipped and produce no entry in the
                 // result.
                 if (text.Trim() == "")
@@ -508,7 +504,7 @@ namespace saezuri.NLP
         /// </summary>
         public void ResetCheckData()
         {
-            CheckList.Clear(); ;
+            CheckList.Clear();
             foreach (CParagraph paragraph in ParagraphList)
             {
                 paragraph.CheckList.Clear();
@@ -523,29 +519,24 @@ namespace saezuri.NLP
         public List<CCheck> GetExceptedCheckData()
         {
             List<CCheck> result = new List<CCheck>();
-            result.Clear();
-            CCheck c;
             //文書レベル
-            foreach (CCheck _c in CheckList)
+            foreach (CCheck c in CheckList)
             {
-                c = (CCheck)_c;
                 if (!c.Enabled)
                     result.Add(c);
             }
             //段落，文レベル
             foreach (CParagraph paragraph in ParagraphList)
             {
-                foreach (CCheck _c in paragraph.CheckList)
+                foreach (CCheck c in paragraph.CheckList)
                 {
-                    c = (CCheck)_c;
                     if (!c.Enabled)
                         result.Add(c);
                 }
                 foreach (CSentence sentence in paragraph.SentenceList)
                 {
-                    foreach (CCheck _c in sentence.CheckList)
+                    foreach (CCheck c in sentence.CheckList)
                     {
-                        c = (CCheck)_c;
                         if (!c.Enabled)
                             result.Add(c);
                     }
@@ -561,15 +552,13 @@ namespace saezuri.NLP
         /// <param name="_ExceptedCheckList"></param>
         public void OverWriteExceptedCheckData(List<CCheck> _ExceptedCheckList)
         {
-            CCheck c;
             List<CCheck> used = new List<CCheck>();
             foreach (CCheck _e in _ExceptedCheckList.ToArray())
             {
                 //除外要素はここで検索して再実行して確認する
                 //文書レベル
-                foreach (CCheck _c in CheckList)
+                foreach (CCheck c in CheckList)
                 {
-                    c = (CCheck)_c;
                     if (c.IsEqual(_e))
                     {
                         c.Enabled = false;
@@ -579,9 +568,8 @@ namespace saezuri.NLP
                 //段落，文レベル
                 foreach (CParagraph paragraph in ParagraphList)
                 {
-                    foreach (CCheck _c in paragraph.CheckList)
+                    foreach (CCheck c in paragraph.CheckList)
                     {
-                        c = (CCheck)_c;
                         if (c.IsEqual(_e))
                         {
                             c.Enabled = false;
@@ -590,9 +578,8 @@ namespace saezuri.NLP
                     }
                     foreach (CSentence sentence in paragraph.SentenceList)
                     {
-                        foreach (CCheck _c in sentence.CheckList)
+                        foreach (CCheck c in sentence.CheckList)
                         {
-                            c = (CCheck)_c;
                             if (c.IsEqual(_e))
                             {
                                 c.Enabled = false;
@@ -628,8 +615,7 @@ namespace saezuri.NLP
                 if (c != null)
                     return c;
             }
-            c = CheckList.Find(_c => _c.ID == _ID);
-            return c;
+            return CheckList.Find(_c => _c.ID == _ID);
         }
         /// <summary>
         /// CheckIDに一致する文のインスタンスを引く

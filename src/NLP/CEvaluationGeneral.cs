@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using saezuri.NLP;
 
 namespace saezuri.NLP {
     //汎用の評価プログラム
@@ -61,7 +60,7 @@ namespace saezuri.NLP {
                 if (ParagraphCount == 0) return 0;
                 // Truncated, not rounded, to one decimal: 7 sentences in 3 paragraphs give 2.333,
                 // reported as 2.3.
-                return ((int)((double)TotalSentenceCount / (double)ParagraphCount * 10.0)) / 10.0;
+                return ((int)((double)TotalSentenceCount / ParagraphCount * 10.0)) / 10.0;
             }
         }
 
@@ -71,7 +70,7 @@ namespace saezuri.NLP {
                 if (TotalSentenceCount == 0) return 0;
                 // Spaces are excluded here, but the median, maximum and minimum below use the raw
                 // sentence length.
-                return ((int)((double)TotalCharCountNonSpace / (double)TotalSentenceCount * 10.0)) / 10.0;
+                return ((int)((double)TotalCharCountNonSpace / TotalSentenceCount * 10.0)) / 10.0;
             }
         }
 
@@ -281,15 +280,13 @@ namespace saezuri.NLP {
         public double YuleK {
             get {
                 List<int> repeatlist = new List<int>();
-                foreach (int repeat in UniqueWordList.Values) {
-                    int r = repeat;
+                foreach (int r in UniqueWordList.Values) {
                     if (!repeatlist.Contains(r)) repeatlist.Add(r);
                 }
                 repeatlist.Sort();
 
                 int sigma = 0;
-                foreach (int repeat in repeatlist) {
-                    int r = repeat;
+                foreach (int r in repeatlist) {
                     int vr = 0;
                     foreach (int _r in UniqueWordList.Values) if (r == _r) vr++;
                     // Sums r squared times the number of distinct words seen exactly r times.

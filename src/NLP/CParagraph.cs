@@ -17,7 +17,7 @@ namespace saezuri.NLP
 
         private string title;
         /// <summary>
-        /// Title is not set anywhere in the splitting code shown.
+        /// Title is not set anywhere in the splitting code.
         /// </summary>
         public string Title { get { return title; } set { title = value; } }
         private List<CSentence> sentenceList;

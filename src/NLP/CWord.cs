@@ -63,7 +63,7 @@ namespace saezuri.NLP
 			get
 			{
 				// Throws IndexOutOfRangeException for any Type value above 20 or below 0.
-				return (string)WORDTYPESTRING[(int)Type];
+				return WORDTYPESTRING[(int)Type];
 			}
 		}
 		public List<CMorpheme> MorphemeList { get; private set; }
