@@ -78,9 +78,9 @@ namespace saezuri
 		};
 		public enum PARALLELDRAW
 		{
-			NORMAL,																	//係り受けのみ実线で表示
-			PARALLE,																//接続词もついでに点线で表示
-			PARALLECHAIN															//点线は文の順序を表す
+			NORMAL,																	//係り受けのみ実線で表示
+			PARALLE,																//接続詞もついでに点線で表示
+			PARALLECHAIN															//点線は文の順序を表す
 		}
         #endregion
 
@@ -249,12 +249,12 @@ namespace saezuri
 			if(Shape == NODESHAPE.CIRCLE)
 			{
                 g.FillEllipse(lgBrush, rc);
-				g.DrawEllipse(penOut, 0, 0, (float)nodeSize-1.8f, (float)nodeSize-1.8f);
+				g.DrawEllipse(penOut, 0, 0, nodeSize-1.8f, nodeSize-1.8f);
             }
 			else if(Shape == NODESHAPE.SQUARE)
 			{
                 g.FillRectangle(lgBrush, rc);
-				g.DrawRectangle(penOut, 0, 0, (float)nodeSize-1.8f, (float)nodeSize-1.8f);
+				g.DrawRectangle(penOut, 0, 0, nodeSize-1.8f, nodeSize-1.8f);
             }
             penOut.Dispose();
             lgBrush.Dispose();
@@ -486,7 +486,7 @@ namespace saezuri
             foreach (CNode n in Tree.NodeList)
             {
                 // Text goes 1 px right of the node and 5 px above its top.
-                g.DrawString(n.Label, Canvas.Font, Brushes.Navy, (float)(n.Image.Left + nodeSize + 1), (float)(n.Image.Top - 5));
+                g.DrawString(n.Label, Canvas.Font, Brushes.Navy, n.Image.Left + nodeSize + 1, n.Image.Top - 5);
 
             }
             cpen.Dispose();

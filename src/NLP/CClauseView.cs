@@ -136,23 +136,23 @@ namespace saezuri.NLP
             int length_maxTop = _FrameMaxTop(this.Sentence.Clause, NodeSize) / 12;
             modLength = Math.Max(length_maxTop, modLength);
 
-            int INIT_LEFT = 0;
+            int left = 0;
             // Labels sit below the room needed for modifier arcs, 20 pixels per unit of depth;
             // e.g. depth 3 with NodeSize 16 gives Top = 76.
-            int INIT_TOP = modLength * 20 + NodeSize;
+            int top = modLength * 20 + NodeSize;
 
             //ラベルの位置を更新
             using (Graphics g = Canvas.CreateGraphics())
             {
-                i = 0; ;
+                i = 0;
                 for (; i < Sentence.SegmentList.Count; i++)
                 {
-                    NodeLabel[i].Top = INIT_TOP;
+                    NodeLabel[i].Top = top;
                     
-                    NodeLabel[i].Left = INIT_LEFT + NodeSize;
+                    NodeLabel[i].Left = left + NodeSize;
                     // Each label is spaced by the measured width of its segment text plus 8
                     // pixels, since the text is drawn to the right of the node.
-                    INIT_LEFT = NodeLabel[i].Left + (int)(g.MeasureString(Sentence.SegmentList[i].Text, Canvas.Font).Width) + 8;
+                    left = NodeLabel[i].Left + (int)(g.MeasureString(Sentence.SegmentList[i].Text, Canvas.Font).Width) + 8;
                 }
 
                 // Frames are computed from the label positions set above, so this must run after
@@ -160,7 +160,7 @@ namespace saezuri.NLP
                 _FrameRebuild(this.Sentence.Clause, NodeSize, Canvas.Font, g);
             }
 
-            return new Point(INIT_LEFT,INIT_TOP);
+            return new Point(left,top);
         }
 
         public void Draw()
@@ -172,8 +172,6 @@ namespace saezuri.NLP
             Rebuild();
             
             Point setposEnd = NodePositionSet();
-            int INIT_LEFT = setposEnd.X;
-            int INIT_TOP = setposEnd.Y;
             
             Canvas.Invalidate();
 
@@ -185,8 +183,8 @@ namespace saezuri.NLP
             Label pnlSize = new Label();
             pnlSize.Name = "pnlSizeManagement";
             pnlSize.Height = pnlSize.Width = 1;
-            pnlSize.Left = INIT_LEFT + NodeSize;
-            pnlSize.Top = INIT_TOP + NodeSize * 3;
+            pnlSize.Left = setposEnd.X + NodeSize;
+            pnlSize.Top = setposEnd.Y + NodeSize * 3;
             Canvas.Controls.Add(pnlSize);
 
             GC.Collect();
@@ -233,16 +231,14 @@ namespace saezuri.NLP
         {
             // Height of a frame grows with the number of named clauses it contains, 2 × NodeSize
             // per clause, so nested frames stand clear of each other.
-            int rootFrameHeight = _nodeSize * _clause.ContainCount * 2;
-
             foreach (CClause c in _clause.ClauseList)
             {
                 int childFrameHeight = _nodeSize * c.ContainCount * 2;
 
                 // Frame width runs from the first segment's label to the end of the last segment's
                 // text, plus 5 pixels.
-                int SZ = (int)(g.MeasureString(c.SegmentList[c.SegmentList.Count - 1].Text, _font).Width) + 5;
-                int width = (NodeLabel[Sentence.SegmentList.IndexOf(c.SegmentList[c.SegmentList.Count - 1])].Left + SZ)
+                int textWidth = (int)(g.MeasureString(c.SegmentList[c.SegmentList.Count - 1].Text, _font).Width) + 5;
+                int width = (NodeLabel[Sentence.SegmentList.IndexOf(c.SegmentList[c.SegmentList.Count - 1])].Left + textWidth)
                     - (NodeLabel[Sentence.SegmentList.IndexOf(c.SegmentList[0])].Left)
                     + _clause.ContainCount * 2;
 
@@ -265,8 +261,6 @@ namespace saezuri.NLP
         /// </summary>
         private void _FrameRebuild(CClause _clause, int _nodeSize)
         {
-            int rootFrameHeight = _nodeSize * _clause.ContainCount * 2;
-
             foreach (CClause c in _clause.ClauseList)
             {
                 int childFrameHeight = _nodeSize * c.ContainCount * 2;
@@ -303,9 +297,8 @@ namespace saezuri.NLP
 			if (NodeLabel.Count > 0) NodeLabel[0].Image.Dispose();
 			foreach (Label label in NodeLabel)
 			{
-				Label l = label;
-				Canvas.Controls.Remove(l);
-				l.Dispose();
+				Canvas.Controls.Remove(label);
+				label.Dispose();
 			}
 			NodeLabel.Clear();
 			for (int i = 0; i < Sentence.SegmentList.Count; i++)
@@ -314,8 +307,7 @@ namespace saezuri.NLP
 			//ラベルを追加
 			foreach (Label label in NodeLabel)
 			{
-				Label l = label;
-				Canvas.Controls.Add(l);
+				Canvas.Controls.Add(label);
 			}
 
 			//ノードラベルの画像構築
@@ -324,15 +316,15 @@ namespace saezuri.NLP
 			Bitmap img = new Bitmap(NodeSize, NodeSize);
 			Graphics g = Graphics.FromImage(img);
 			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-			System.Drawing.Drawing2D.LinearGradientBrush trushNode =
+			System.Drawing.Drawing2D.LinearGradientBrush brushNode =
 					new System.Drawing.Drawing2D.LinearGradientBrush(
 						r,
 						NodeColor,
 						Color.DarkGray,
 						System.Drawing.Drawing2D.LinearGradientMode.Vertical);
-			trushNode.GammaCorrection = true;
-			g.FillRectangle(trushNode, r);
-			trushNode.Dispose();
+			brushNode.GammaCorrection = true;
+			g.FillRectangle(brushNode, r);
+			brushNode.Dispose();
 
 			g.Dispose();
 			//ラベルの大きさを更新
@@ -429,16 +421,15 @@ namespace saezuri.NLP
             
             int sx = c2.Frame.Right - c2.Frame.Width / 3;
             int sy = c2.Frame.Top;
-            // tx is a y coordinate: the horizontal part of the connector runs just above the frame
-            // top, and is raised further by one pixel per segment between the clause start and its
-            // parent.
-            int tx = c2.Frame.Top - _nodeSize - (c2.ParentSegment.Index-c2.SegmentList[0].Index);
+            // The horizontal part of the connector runs at bendY, just above the frame top, and is
+            // raised further by one pixel per segment between the clause start and its parent.
+            int bendY = c2.Frame.Top - _nodeSize - (c2.ParentSegment.Index-c2.SegmentList[0].Index);
             int tSpan = NodeLabel[modIndex].Left + _nodeSize;
             int ty = NodeLabel[modIndex].Top;
             Point[] ps = new Point[]{
                 new Point(sx, sy),
-                new Point(sx,tx),
-                new Point(tSpan,tx),
+                new Point(sx,bendY),
+                new Point(tSpan,bendY),
                 new Point(tSpan, ty)};
 
             g.DrawLines(pen, ps);
@@ -529,9 +520,9 @@ namespace saezuri.NLP
         {
             // A null panel makes the constructor create a hidden Panel that is only used for
             // layout.
-            CClauseView test = new CClauseView(null, _sentence);
-            Bitmap img = test.DrawImage(_backColor);
-            test.Canvas.Dispose();
+            CClauseView view = new CClauseView(null, _sentence);
+            Bitmap img = view.DrawImage(_backColor);
+            view.Canvas.Dispose();
             return img;
         }
        

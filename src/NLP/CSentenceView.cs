@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Text;
 using System.Windows.Forms;
-using saezuri.NLP;
 using System.Xml.Serialization;
 
 namespace saezuri.NLP
@@ -231,16 +230,16 @@ namespace saezuri.NLP
 		{
 			// Deepest modify span among all segments, used to reserve vertical room for the
 			// tallest arc above the node row.
-			int firstLength = 0;
+			int modLength = 0;
 			for ( int i = 0; i < Sentence.SegmentList.Count; i++ )
 			{
-				firstLength = Math.Max(firstLength,Sentence.SegmentList[i].ModifyLength);
+				modLength = Math.Max(modLength,Sentence.SegmentList[i].ModifyLength);
 			}
 
 			int left = 0;
 			// Arc height is 15 px per index step, so 20 px per step leaves some margin; e.g. a
 			// span of 3 with nodeSize 16 puts the row at y = 76.
-			int bottom = firstLength * 20 + nodeSize;
+			int bottom = modLength * 20 + nodeSize;
 			using ( Graphics g = Canvas.CreateGraphics() )
 			{
 				for ( int i = 0; i < Sentence.SegmentList.Count; i++ )
@@ -327,9 +326,8 @@ namespace saezuri.NLP
 			// regions, before new ones are created, so repeated draws do not pile up controls.
 			if ( NodeLabel.Count > 0 )
 				NodeLabel[0].Image.Dispose();
-			foreach ( Label i in NodeLabel )
+			foreach ( Label lbl in NodeLabel )
 			{
-				Label lbl = i;
 				Canvas.Controls.Remove(lbl);
 				lbl.Dispose();
 				if ( lbl.Region != null )
@@ -340,9 +338,8 @@ namespace saezuri.NLP
 			for ( int i = 0; i < Sentence.SegmentList.Count; i++ )
 				NodeLabel.Add(new Label());
 
-			foreach ( Label i in NodeLabel )
+			foreach ( Label lbl in NodeLabel )
 			{
-				Label lbl = i;
 				Canvas.Controls.Add(lbl);
 			}
 			Rectangle rect = new Rectangle();
@@ -363,28 +360,28 @@ namespace saezuri.NLP
 			Graphics g = Graphics.FromImage(viewbitmap);
 			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
-			LinearGradientBrush geo = new LinearGradientBrush(rect,
+			LinearGradientBrush lgBrush = new LinearGradientBrush(rect,
 				NodeColor, Color.DarkGray, LinearGradientMode.Vertical);
-			geo.GammaCorrection = true;
+			lgBrush.GammaCorrection = true;
 
-			Pen ppp = new Pen(Brushes.Black, 1.6f);
+			Pen penOut = new Pen(Brushes.Black, 1.6f);
 			if ( Shape == NODESHAPE.CIRCLE )
 			{
-				g.FillEllipse(geo, rect);
-				g.DrawEllipse(ppp, 0, 0, NodeSize - 1.8f, NodeSize - 1.8f);
+				g.FillEllipse(lgBrush, rect);
+				g.DrawEllipse(penOut, 0, 0, NodeSize - 1.8f, NodeSize - 1.8f);
 			}
 			else if ( Shape == NODESHAPE.SQUARE )
 			{
-				g.FillRectangle(geo, rect);
-				g.DrawRectangle(ppp, 0, 0, NodeSize - 1.8f, NodeSize - 1.8f);
+				g.FillRectangle(lgBrush, rect);
+				g.DrawRectangle(penOut, 0, 0, NodeSize - 1.8f, NodeSize - 1.8f);
 			}
 			else if ( Shape == NODESHAPE.BAR )
 			{
-				g.FillRectangle(geo, rect);
-				g.DrawRectangle(ppp, 0, 0, NodeSize / 3 - 1.8f, NodeSize - 1.8f);
+				g.FillRectangle(lgBrush, rect);
+				g.DrawRectangle(penOut, 0, 0, NodeSize / 3 - 1.8f, NodeSize - 1.8f);
 			}
-			ppp.Dispose();
-			geo.Dispose();
+			penOut.Dispose();
+			lgBrush.Dispose();
 			g.Dispose();
 
 			GraphicsPath rg = new GraphicsPath();
@@ -533,15 +530,15 @@ namespace saezuri.NLP
 				newIndex.Add(i, NodeLabel[i].Left);
 			}
 
-			List<KeyValuePair<int, int>> sorto = CUtility.SortByValue(newIndex, true);
+			List<KeyValuePair<int, int>> sorted = CUtility.SortByValue(newIndex, true);
 
 			// Sentinel far to the left of any real label position, so the first segment can never
 			// count as "dropped onto" a previous one.
 			int lastPosition = -1073741824;
 
-			for ( int i = 0; i < sorto.Count; i++ )
+			for ( int i = 0; i < sorted.Count; i++ )
 			{
-				KeyValuePair<int, int> p = sorto[i];
+				KeyValuePair<int, int> p = sorted[i];
 				sb.Append(Sentence.SegmentList[p.Key].Text);
 
 				// Two labels whose Left values are closer than 30% of the node size count as
@@ -556,7 +553,7 @@ namespace saezuri.NLP
 					for ( int j = 0; j < i; j++ )
 					{
 						cabocha.AppendFormat("* {0} -1O\r\n", j);
-						foreach ( CMorpheme m in Sentence.SegmentList[sorto[j].Key].MorphemeList )
+						foreach ( CMorpheme m in Sentence.SegmentList[sorted[j].Key].MorphemeList )
 						{
 							cabocha.AppendFormat(
 												 "{0}\t{1},{2},{3},{4},{5},{6},{7},{8},{9}\tO\r\n",
@@ -576,7 +573,7 @@ namespace saezuri.NLP
 
 					// This segment's morphemes get no header of their own, so they join chunk i-1
 					// and form one chunk with the segment dropped onto it.
-					foreach ( CMorpheme m in Sentence.SegmentList[sorto[i].Key].MorphemeList )
+					foreach ( CMorpheme m in Sentence.SegmentList[sorted[i].Key].MorphemeList )
 					{
 						cabocha.AppendFormat(
 												"{0}\t{1},{2},{3},{4},{5},{6},{7},{8},{9}\tO\r\n",
@@ -593,12 +590,12 @@ namespace saezuri.NLP
 											);
 					}
 
-					for ( int j = i + 1; j < sorto.Count; j++ )
+					for ( int j = i + 1; j < sorted.Count; j++ )
 					{
 						// Later chunks are numbered j-1 because one header was left out above,
 						// which keeps the numbering contiguous.
 						cabocha.AppendFormat("* {0} -1O\r\n", j - 1);
-						foreach ( CMorpheme m in Sentence.SegmentList[sorto[j].Key].MorphemeList )
+						foreach ( CMorpheme m in Sentence.SegmentList[sorted[j].Key].MorphemeList )
 						{
 							cabocha.AppendFormat(
 												 "{0}\t{1},{2},{3},{4},{5},{6},{7},{8},{9}\tO\r\n",
@@ -614,7 +611,7 @@ namespace saezuri.NLP
 												 m.Pronunciation
 												);
 						}
-						sb.Append(Sentence.SegmentList[sorto[j].Key].Text);
+						sb.Append(Sentence.SegmentList[sorted[j].Key].Text);
 					}
 
 					cabocha.Append("EOS\r\n");
@@ -647,10 +644,10 @@ namespace saezuri.NLP
 			{
 				StringBuilder cabocha = new StringBuilder();
 
-				for ( int j = 0; j < sorto.Count; j++ )
+				for ( int j = 0; j < sorted.Count; j++ )
 				{
 					cabocha.AppendFormat("* {0} -1O\r\n", j);
-					foreach ( CMorpheme m in Sentence.SegmentList[sorto[j].Key].MorphemeList )
+					foreach ( CMorpheme m in Sentence.SegmentList[sorted[j].Key].MorphemeList )
 					{
 						cabocha.AppendFormat(
 											 "{0}\t{1},{2},{3},{4},{5},{6},{7},{8},{9}\tO\r\n",
@@ -684,30 +681,30 @@ namespace saezuri.NLP
 			}
 			else
 			{
-				int firstLength = 0;
+				int modLength = 0;
 				for ( int i = 0; i < Sentence.SegmentList.Count; i++ )
 				{
-					firstLength = Math.Max(firstLength, Sentence.SegmentList[i].ModifyLength);
+					modLength = Math.Max(modLength, Sentence.SegmentList[i].ModifyLength);
 				}
 
 				// Label positions are in client coordinates, so the scroll offset (zero or
 				// negative) is added here to keep the snapped labels aligned with the scrolled
 				// content.
-				int lefto = SCROLLX;
+				int left = SCROLLX;
 				using ( Graphics g = Canvas.CreateGraphics() )
 				{
-					foreach ( KeyValuePair<int, int> p in sorto )
+					foreach ( KeyValuePair<int, int> p in sorted )
 					{
-						NodeLabel[p.Key].Top = firstLength * 20 + nodeSize + SCROLLY;
-						NodeLabel[p.Key].Left = lefto + nodeSize;
+						NodeLabel[p.Key].Top = modLength * 20 + nodeSize + SCROLLY;
+						NodeLabel[p.Key].Left = left + nodeSize;
 
-						lefto = NodeLabel[p.Key].Left + (int)g.MeasureString(Sentence.SegmentList[p.Key].Text, Canvas.Font).Width + 8;
+						left = NodeLabel[p.Key].Left + (int)g.MeasureString(Sentence.SegmentList[p.Key].Text, Canvas.Font).Width + 8;
 					}
 				}
 				// Moving the size marker added by Draw, when there is one (DrawImage clears it),
 				// keeps the scrollable extent in step with the re-laid width.
 				foreach ( Control marker in Canvas.Controls.Find("pnlSizeManagement", false) )
-					marker.Left = lefto + nodeSize;
+					marker.Left = left + nodeSize;
 				DisplayLineAndText();
 			}
 		}
