@@ -330,22 +330,22 @@ namespace saezuri.NLP
             {
                 node = rootElement.ChildNodes[0];
 
-                System.Xml.XmlNode node2 = null;
-                foreach (System.Xml.XmlNode node3 in node.ChildNodes)
+                System.Xml.XmlNode wordList = null;
+                foreach (System.Xml.XmlNode child in node.ChildNodes)
                 {
-                    if (node3.Name == "word_list") {
-                        node2 = node3;
+                    if (child.Name == "word_list") {
+                        wordList = child;
                         break;
                     }
                 }
 
-                if (node2 != null)
+                if (wordList != null)
                 {
-                    foreach (System.Xml.XmlNode node3 in node2.ChildNodes)
+                    foreach (System.Xml.XmlNode child in wordList.ChildNodes)
                     {
-                        if (node3.Name == "word")
+                        if (child.Name == "word")
                         {
-                            _morpheme = new CMorpheme(node3.InnerText, TOOL.YAHOO_MA);
+                            _morpheme = new CMorpheme(child.InnerText, TOOL.YAHOO_MA);
                             if (_morpheme != null) MorphemeList.Add(_morpheme);
                         }
                     }
@@ -371,23 +371,23 @@ namespace saezuri.NLP
                 if (node.Name == "Result" && node.ChildNodes.Count == 1)
                 {
                     node = node.ChildNodes[0];
-                    foreach (System.Xml.XmlNode node2 in node.ChildNodes)
+                    foreach (System.Xml.XmlNode chunk in node.ChildNodes)
                     {
-                        if (node2.Name == "Chunk")
+                        if (chunk.Name == "Chunk")
                         {
-                            int id = Convert.ToInt32(node2["Id"].InnerText);
-                            string modifies = node2["Dependency"].InnerText;
+                            int id = Convert.ToInt32(chunk["Id"].InnerText);
+                            string modifies = chunk["Dependency"].InnerText;
                             _segment = new CSegment(modifies, id, TOOL.YAHOO_DA);
                             if (_segment != null) SegmentList.Add(_segment);
 
-                            System.Xml.XmlNode morphemList = node2["MorphemList"];
-                            foreach (System.Xml.XmlNode node3 in morphemList.ChildNodes)
+                            System.Xml.XmlNode morphemList = chunk["MorphemList"];
+                            foreach (System.Xml.XmlNode morphem in morphemList.ChildNodes)
                             {
-                                if (node3.Name == "Morphem")
+                                if (morphem.Name == "Morphem")
                                 {
-                                    string baseform = node3["Baseform"].InnerText;
-                                    string surface = node3["Surface"].InnerText;
-                                    string reading = node3["Reading"].InnerText;
+                                    string baseform = morphem["Baseform"].InnerText;
+                                    string surface = morphem["Surface"].InnerText;
+                                    string reading = morphem["Reading"].InnerText;
 
                                     if (surface.Length > baseform.Length)
                                     {
@@ -398,7 +398,7 @@ namespace saezuri.NLP
                                         }
                                     }
 
-                                    _morpheme = new CMorpheme(node3["Feature"].InnerText + "," + reading, TOOL.YAHOO_MA);
+                                    _morpheme = new CMorpheme(morphem["Feature"].InnerText + "," + reading, TOOL.YAHOO_MA);
                                     if (_morpheme != null)
                                     {
                                         MorphemeList.Add(_morpheme);
@@ -939,7 +939,7 @@ namespace saezuri.NLP
             if (SegmentList.Count == 0) return null;
 
             CNode node = null;
-            CNode node2 = null;
+            CNode childNode = null;
             CLink edge = null;
             //ノードの作成
             node = new CNode(SegmentList[SegmentList.Count - 1]);
@@ -957,11 +957,11 @@ namespace saezuri.NLP
                 node = tree.FindNode(SegmentList[i].Modify);
                 if (node != null)
                 {
-                    node2 = tree.FindNode(SegmentList[i]);
-                    edge = new CLink(node, node2);
+                    childNode = tree.FindNode(SegmentList[i]);
+                    edge = new CLink(node, childNode);
                     tree.LinkList.Add(edge);
                     node.OutLink.Add(edge);
-                    node2.InLink.Add(edge);
+                    childNode.InLink.Add(edge);
                 }
             }
             for (int i = SegmentList.Count - 2; i >= 0; i--)
@@ -971,8 +971,8 @@ namespace saezuri.NLP
                     node = tree.FindNode(s);
                     if (node != null)
                     {
-                        node2 = tree.FindNode(SegmentList[i]);
-                        edge = new CLink(node, node2);
+                        childNode = tree.FindNode(SegmentList[i]);
+                        edge = new CLink(node, childNode);
                         tree.BehindLinkList.Add(edge);
                     }
                 }
