@@ -577,11 +577,11 @@ namespace saezuri.NLP
                     {
                         CClause chainClause = _AnalyzeClause(_childChains[n], _incluseclause);
                         _incluseclause.ClauseList.Add(chainClause);
-                        chainClause.Modify = _incluseclause;
-                        if (!_incluseclause.ModifiedList.Contains(chainClause))
-                            _incluseclause.ModifiedList.Add(chainClause);
                     }
 
+                    _incluseclause.Modify = _Modify;
+                    if (!_Modify.ModifiedList.Contains(_incluseclause))
+                        _Modify.ModifiedList.Add(_incluseclause);
                     return _incluseclause;
                 }
             }
@@ -606,9 +606,6 @@ namespace saezuri.NLP
             {
                 CClause clause = _AnalyzeClause(chains[i], Clause);
                 Clause.ClauseList.Add(clause);
-                clause.Modify = Clause;
-                if (!Clause.ModifiedList.Contains(clause))
-                    Clause.ModifiedList.Add(clause);
             }
 
             Clause.ContainCountUpdate();
